@@ -1,0 +1,71 @@
+/*
+ * Post-process pass that, when enabled, redraws the captured screen through a blur shader loaded
+ * once from shared content when the effect is built.
+ */
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using PrireBex.Game;
+
+namespace PrireBex.Effects.Post.Blur
+{
+    public class BlurEffect: IPostProcessEffect, IDisposable
+    {
+        private Effect BlurShader; 
+        private GameModule ParentModule;
+
+        public bool Enabled = false;
+
+        #region Constructor
+
+        public BlurEffect(GameModule m)
+        {
+            ParentModule = m;
+            BlurShader = ParentModule.Content.Load<Effect>(ResourcePool.Shared, "Shaders\\Blur");
+        }
+
+        #endregion
+
+        #region IPostProcessEffect Interface
+
+        /// <summary>
+        /// Does nothing while Enabled is false; otherwise resolves the screen into
+        /// buffer.CurrentScreenTexture and draws it at the origin with drawTransform, inside the
+        /// first pass of the shader's current technique.
+        /// </summary>
+        public void Process(PostProcessBuffer buffer, Matrix drawTransform)
+        {
+            if (Enabled == false)
+                return;
+
+            buffer.ResolveScreenTexture(true);
+
+            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, drawTransform);
+
+            BlurShader.Begin();
+            BlurShader.CurrentTechnique.Passes[0].Begin();
+            
+            ParentModule.SpriteBatch.Draw((Texture2D)buffer.CurrentScreenTexture, Vector2.Zero, Color.White);
+            
+            BlurShader.CurrentTechnique.Passes[0].End();
+            BlurShader.End();
+
+            ParentModule.SpriteBatch.End();
+        }
+
+        #endregion        
+
+        #region IDisposable Interface
+
+        /// <summary>
+        /// Only clears the references to the module and shader; it calls Dispose on neither.
+        /// </summary>
+        public void Dispose()
+        { 
+            ParentModule = null;
+            BlurShader = null;
+        }
+
+        #endregion
+    }
+}

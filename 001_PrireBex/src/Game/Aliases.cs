@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework;
+
+namespace PrireBex.Game
+{
+    public delegate void ButtonResponseDelegate();
+}

@@ -1,0 +1,10 @@
+namespace PrireBex.Game.Logic
+{
+    public interface ILogic
+    {
+        void Activate();
+        void DeActivate();
+        void Update(float elapsed);
+        void Draw();
+    }
+}

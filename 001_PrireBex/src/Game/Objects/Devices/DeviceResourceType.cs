@@ -1,0 +1,9 @@
+namespace PrireBex.Game.Objects.Devices
+{
+    public enum DeviceResourceType
+    {
+        None = 0,
+        Unit = 1,
+        Time = 2
+    }
+}

@@ -1,0 +1,34 @@
+using Microsoft.Xna.Framework.Net;
+using PrireBex.Game;
+using PrireBex.Networking.Sync;
+
+namespace PrireBex.Networking.Messaging.MessageHandlers
+{
+    public class MH_ShadowMessage : NetworkMessageHandler
+    {
+        private GameModule ParentGame;
+
+        public MH_ShadowMessage(GameModule pg)
+            : base(NetworkMessageType.ShadowMessage)
+        {
+            ParentGame = pg;
+        }
+
+        public override void HandleIncomingMessage(PacketReader reader)
+        {
+            while (reader.Position != reader.Length)
+            {
+                uint id = reader.ReadUInt16();
+                if (!ParentGame.ShadowManager.ActiveShadows.ContainsKey(id))
+                {
+                    return;
+                }
+                else
+                {
+                    INetworkShadowSyncObject obj = ParentGame.ShadowManager.ActiveShadows[id];
+                    obj.ReadNetworkMessage(reader);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.Xna.Framework;
+using PrireBex;
+using BoatControl.Game.Logic;
+
+namespace BoatControl.Game
+{
+    public class BoatGame : DreamscapeGame
+    {
+        public BoatGame()
+        {
+        }
+
+        protected override void LoadContent()
+        {
+            base.LoadContent();
+
+            SetActiveGame(new BoatModule(this));
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+
+namespace RabidGophers
+{
+    /// <summary>
+    /// Controls all pieces of the Rabid Gophers game.
+    /// </summary>
+    public class RabidGophersGame : PrireBex.DreamscapeGame
+    {
+        public RabidGophersGame() : base() { }
+
+        protected override void LoadContent()
+        {
+            base.LoadContent();
+
+            SetActiveGame(new RabidGophersModule(this));
+        }
+    }
+}
