@@ -18,10 +18,10 @@ namespace PrireBex
         private static MessageBoxInstance[] Instances = new MessageBoxInstance[25];
         private static Queue<MessageBoxInstance> FreeInstances = new Queue<MessageBoxInstance>();
         private static GameModule ParentModule;
-        private static TextElement ContinueText;
+        private static TextObject ContinueText;
 
-        private static TextElement YesNoText;
-        private static TextElement OkCancelText;
+        private static TextObject YesNoText;
+        private static TextObject OkCancelText;
         private static bool m_is_visible;
 
         private static Texture2D MessageBoxBackgroundTexture;
@@ -43,15 +43,15 @@ namespace PrireBex
         public static void Initialize(GameModule parent)
         {
             // First ok our text elements
-            ContinueText = new TextElement();
+            ContinueText = new TextObject();
             ContinueText.Initialize(parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System"), parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\default_button_font"));
             ContinueText.Text = "[A] Continue";
 
-            YesNoText = new TextElement();
+            YesNoText = new TextObject();
             YesNoText.Initialize(parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System"), parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\default_button_font"));
             YesNoText.Text = "[A] Yes [B] No";
 
-            OkCancelText = new TextElement();
+            OkCancelText = new TextObject();
             OkCancelText.Initialize(parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System"), parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\default_button_font"));
             OkCancelText.Text = "[A] OK [B] Cancel";
 
@@ -59,7 +59,7 @@ namespace PrireBex
             for (int i = 0; i < Instances.Length; i++)
             {
                 Instances[i] = new MessageBoxInstance();
-                Instances[i].Message = new TextElement();
+                Instances[i].Message = new TextObject();
                 Instances[i].Message.Position = new Vector2(35.0f, 35.0f);
                 Instances[i].Message.ClipSize = new Vector2(480.0f, 180.0f);
                 Instances[i].Message.Initialize(parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System"), parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\default_button_font"));
@@ -341,5 +341,53 @@ namespace PrireBex
         }
         #endregion Update print and draw
         #endregion Static Functions
+    }
+
+    /// <summary>
+    /// NEW: Stores all information required to display a message box without requiring multiple instances of the message box
+    /// on the screen to display them.
+    /// </summary>
+    class MessageBoxInstance
+    {
+        /// <summary>
+        /// Determins if the message is active currently and being displayed.
+        /// </summary>
+        public bool IsActive;
+
+
+        /// <summary>
+        /// Determines if the message box is currently fading out and a different instance is active.
+        /// </summary>
+        public bool IsFadingOut;
+
+
+        /// <summary>
+        /// The current alpha amount, 0 means none at all and 1 is fully alpha.
+        /// </summary>
+        public float Alpha;
+
+
+        /// <summary>
+        /// The index of the gamer to limit control access to.
+        /// </summary>
+        public PlayerIndex? Index;
+
+
+        /// <summary>
+        /// The message to send to the user in plain text format.
+        /// </summary>
+        public TextObject Message;
+
+
+        /// <summary>
+        /// The message type (OK, Yes/No, etc)
+        /// </summary>
+        public MessageBoxButtonLayout ButtonLayout;
+
+
+        /// <summary>
+        /// The event to execute when a button completes a response.
+        /// </summary>
+        public MessageBoxResponseDelegate Delegate;
     }
 }

@@ -49,7 +49,7 @@ namespace BoatControl.Game
         {
             get
             {
-                return Guide.IsVisible || MessageBox.IsVisible;
+                return Guide.IsVisible || PrireBex.MessageBox.IsVisible;
             }
         }        
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PrireBex;
 using PrireBex.Extensions;
 using PrireBex.Game;
-using PrireBex.PlayerControllers;
 using Microsoft.Xna.Framework.Storage;
 
 namespace BoatControl.Game

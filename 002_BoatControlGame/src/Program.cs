@@ -6,14 +6,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using PrireBex;
-using PrireBex.Gamestates;
 using PrireBex.Game;
-using PrireBex.Visual;
 using PrireBex.Drawing;
-using PrireBex.Devices;
 using PrireBex.Extensions;
-using PrireBex.Entity;
-using PrireBex.GameData;
 
 namespace BoatControl.Game
 {

@@ -12,9 +12,7 @@ using Microsoft.Xna.Framework.Storage;
 
 using PrireBex;
 using PrireBex.Game;
-using PrireBex.Input;
 using PrireBex.Settings;
-using PrireBex.Content;
 
 using RabidGophers.Game;
 

@@ -14,12 +14,10 @@ using RabidGophers.Game;
 using RabidGophers.Game.Components;
 using RabidGophers.Game.Interface;
 using RabidGophers.Game.Interface.Menu;
-using RabidGophers.Interface;
 using RabidGophers.Game.Logic;
 using RabidGophers.Game.Logic.GopherWack;
 using RabidGophers.Game.Logic.GopherBombs;
 using RabidGophers.Game.Logic.GopherSnipe;
-using RabidGophers.Game.Interface.HUD;
 
 namespace RabidGophers
 {
@@ -60,7 +58,7 @@ namespace RabidGophers
         {
             get
             {
-                if (Guide.IsVisible || MessageBox.IsVisible)
+                if (Guide.IsVisible || PrireBex.MessageBox.IsVisible)
                     return true;
                 return false;
             }
@@ -89,9 +87,9 @@ namespace RabidGophers
         public RabidGophersModule(IDreamscapeGame game)
             : base(game)
         {
-            Settings.Game.EnableNetworkSharing = true;
+            PrireBex.Settings.Game.EnableNetworkSharing = true;
             AutoSelectMasterPlayer = false;
-            Settings.Environment.GameName = "RabidGophers";
+            PrireBex.Settings.Environment.GameName = "RabidGophers";
             GlobalStorageManager.CanPromptForStorage = false;
 
             Player.MasterOnlyControllerMessage = true;

@@ -43,9 +43,9 @@ namespace PrireBex.Animation
 
         public uint Animate(IAnimatable o, string propName,
                         object valueOne, object valueTwo, float duration,
-                        AnimationInstance.AnimationFinishedDelegate finishedDelegate,
-                        Microsoft.Xna.Framework.Curve animCurve,
-                        bool isImportant)
+                        AnimationInstance.AnimationFinishedDelegate finishedDelegate = null,
+                        Microsoft.Xna.Framework.Curve animCurve = null,
+                        bool isImportant = false)
         {
             AnimationInstance ai = FreeAnimations.RequestAnimation();
 

@@ -1,5 +1,4 @@
 using PrireBex.Game;
-using PrireBex.IO.Storage;
 using Microsoft.Xna.Framework;
 
 namespace PrireBex.Drawing

@@ -18,8 +18,8 @@ namespace PrireBex.Drawing {
 
 		public override void UpdateCamera() {
 			// Apply any screen shake
-			ScreenClip.X = this.CameraFramework.ShakeOffset.X;
-			ScreenClip.Y = this.CameraFramework.ShakeOffset.Y;
+			ScreenClip.X = PrireBex.CameraFramework.ShakeOffset.X;
+			ScreenClip.Y = PrireBex.CameraFramework.ShakeOffset.Y;
 
 			// Example: a shake offset of (3, -2) gives a translation of (-3, 2).
 			Transform = Matrix.CreateTranslation(new Vector3(-ScreenClip.X, -ScreenClip.Y, 0));

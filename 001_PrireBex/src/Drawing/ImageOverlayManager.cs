@@ -122,7 +122,7 @@ namespace PrireBex.Drawing
                 /// <param name="popButton">The button to be listened for, to pop this overlay from the overlay queue</param>
                 /// <param name="inputBindings">The input bindings to be used with this image overlay</param>
                 /// <param name="skipFadeIn">If true, skips the fadein effect for the image</param>
-                public void PushOverlay(Texture2D newOverlay, ButtonType? popButton, ButtonBindingCollection inputBindings, bool skipFadeIn)
+                public void PushOverlay(Texture2D newOverlay, ButtonType? popButton, ButtonBindingCollection inputBindings, bool skipFadeIn = false)
                 {
                     PushOverlay(newOverlay, new Vector2(640 - (newOverlay.Width * 0.5f), 360 - (newOverlay.Height * 0.5f)), popButton, inputBindings, skipFadeIn);
                 }
@@ -159,16 +159,16 @@ namespace PrireBex.Drawing
                         if (OverlayQueue.Count > 0)
                             ParentModule.Animator.Animate(this,
                                                           "ActiveOverlayColor",
-                                                          Microsoft.Xna.Framework.Graphics.Color.White,
-                                                          Microsoft.Xna.Framework.Graphics.Color.TransparentWhite,
+                                                          Microsoft.Xna.Framework.Color.White,
+                                                          Microsoft.Xna.Framework.Color.TransparentWhite,
                                                           C_FADE_DELAY,
                                                           () =>
                                                           {
                                                               ActiveOverlay = OverlayQueue.Dequeue();
                                                               ParentModule.Animator.Animate(this,
                                                                                             "ActiveOverlayColor",
-                                                                                            Microsoft.Xna.Framework.Graphics.Color.TransparentWhite,
-                                                                                            Microsoft.Xna.Framework.Graphics.Color.White,
+                                                                                            Microsoft.Xna.Framework.Color.TransparentWhite,
+                                                                                            Microsoft.Xna.Framework.Color.White,
                                                                                             C_FADE_DELAY,
                                                                                             () =>
                                                                                             {
@@ -177,11 +177,11 @@ namespace PrireBex.Drawing
                                                           });
                         else
                         {
-                            ParentModule.Animator.Animate(this, "BackgroundOverlayColor", BackgroundOverlayColorBase, Microsoft.Xna.Framework.Graphics.Color.TransparentBlack, C_FADE_DELAY);
+                            ParentModule.Animator.Animate(this, "BackgroundOverlayColor", BackgroundOverlayColorBase, Microsoft.Xna.Framework.Color.TransparentBlack, C_FADE_DELAY);
                             ParentModule.Animator.Animate(this,
                                                           "ActiveOverlayColor",
-                                                          Microsoft.Xna.Framework.Graphics.Color.White,
-                                                          Microsoft.Xna.Framework.Graphics.Color.TransparentWhite,
+                                                          Microsoft.Xna.Framework.Color.White,
+                                                          Microsoft.Xna.Framework.Color.TransparentWhite,
                                                           C_FADE_DELAY,
                                                           () =>
                                                           {
@@ -224,8 +224,8 @@ namespace PrireBex.Drawing
                             ActiveOverlayColor = Color.TransparentWhite;
                             ParentModule.Animator.Animate(this,
                                                           "ActiveOverlayColor",
-                                                          Microsoft.Xna.Framework.Graphics.Color.TransparentWhite,
-                                                          Microsoft.Xna.Framework.Graphics.Color.White,
+                                                          Microsoft.Xna.Framework.Color.TransparentWhite,
+                                                          Microsoft.Xna.Framework.Color.White,
                                                           C_FADE_DELAY,
                                                           () =>
                                                           {

@@ -72,7 +72,7 @@ namespace PrireBex.Drawing
 		{
 			PostText(text, c, position, scale, 2f, new Vector2(0, -75), null);
 		}
-		public void PostText(string text, Color c, Vector2 position, float scale, float life, Vector2 acceleration, Texture2D background)
+		public void PostText(string text, Color c, Vector2 position, float scale, float life, Vector2 acceleration, Texture2D background = null)
 		{
 			ScrollingTextItem item;
 			lock(FreeTextItems)

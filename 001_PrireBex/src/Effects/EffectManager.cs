@@ -219,10 +219,8 @@ namespace PrireBex.Effects
 
         public override void Dispose()
         {
-            // Setting the flag lets the update loop exit at its next check; Abort then stops the
-            // thread even while it is sleeping.
+            // Setting the flag lets the update loop exit at its next check.
             this.IsDisposed = true;
-            this.EffectUpdateThread.Abort();
             this.RefractionEffect.Dispose();
         }
     }

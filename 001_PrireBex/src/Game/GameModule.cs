@@ -5,47 +5,27 @@ using PrireBex.Networking;
 using PrireBex.Physics.Collisions;
 using PrireBex.Game.Objects;
 using PrireBex.Game.Entities;
-using PrireBex.Game.Missions;
 using PrireBex.Game.Level;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using PrireBex.Sound;
 using Microsoft.Xna.Framework.GamerServices;
 using PrireBex.Networking.Messaging.Messages;
 using Microsoft.Xna.Framework.Net;
 using System.Threading;
-using PrireBex.Gamers;
 using PrireBex.Networking.Sync;
 using PrireBex.Game.Entities.Management;
-using PrireBex.Physics.Propertys;
 using PrireBex.Physics;
-using PrireBex.Utilities;
 using PrireBex.Drawing;
-using PrireBex.Game.GUI;
 using PrireBex.Effects.Particles;
 using PrireBex.Networking.Messaging;
 using PrireBex.Networking.Messaging.MessageHandlers;
-using PrireBex.Networking.Messaging.MessageInfo;
 using PrireBex.Animation;
-using PrireBex.Game.Weapons;
-using PrireBex.Game.Compass;
-using PrireBex.DataHandler;
 using PrireBex.Effects;
 using PrireBex.Game.Objects.Devices;
 using PrireBex.Game.Objects.Devices.Management;
-using PrireBex.Game.Entities.Bosses;
 using PrireBex.Game.Level.Collision;
-using PrireBex.Game.Level.Parallax;
-using PrireBex.Game.Entities.NPC;
-using PrireBex.Game.Entities.NPC.AI;
-using PrireBex.Game.Level.Sections;
-using PrireBex.Game.Entities.NPC.AI.Orders;
-using PrireBex.Game.GUI.Journal;
 using PrireBex.Physics.Dynamics;
-using PrireBex.Physics.Propertys.RigidBodys;
-using PrireBex.Game.Level.Triggers;
-using PrireBex.Cutscenes;
-using PrireBex.IntroSequences;
-using PrireBex.BugReporter;
 
 namespace PrireBex.Game
 {
@@ -119,7 +99,7 @@ namespace PrireBex.Game
 
             lock (this.NetworkManager.MessageManager.PacketWriter)
             {
-                this.NetworkManager.MessageManager.PacketWriter.Write((ushort)GameModuleMessageType.GameEvent);
+                this.NetworkManager.MessageManager.PacketWriter.Write((ushort)SystemMessageTypes.GameModuleEvent);
                 this.NetworkManager.MessageManager.PacketWriter.Write(eid);
                 src.SendData(this.NetworkManager.MessageManager.PacketWriter, SendDataOptions.ReliableInOrder);
             }
@@ -141,7 +121,7 @@ namespace PrireBex.Game
 
             lock (this.NetworkManager.MessageManager.PacketWriter)
             {
-                this.NetworkManager.MessageManager.PacketWriter.Write((ushort)GameModuleMessageType.GameEvent);
+                this.NetworkManager.MessageManager.PacketWriter.Write((ushort)SystemMessageTypes.GameModuleEvent);
                 this.NetworkManager.MessageManager.PacketWriter.Write(eid);
                 src.SendData(this.NetworkManager.MessageManager.PacketWriter, SendDataOptions.ReliableInOrder, dest);
             }
@@ -161,7 +141,7 @@ namespace PrireBex.Game
         {
             switch (eventID)
             {
-                case (ushort)GameModuleMessageType.AcceptingConnectionResponse:
+                case (ushort)GameModuleEvent.ConnectionAccepted:
                     // Send a command to the server to start sending us data about entities in the current game world.
                     this.ConnectionAccepted();
                     break;
@@ -292,7 +272,7 @@ namespace PrireBex.Game
 
             // If this is the server then tell the new machine that its connection has been accepted.
             if (isNewMachine && this.NetworkManager.IsServer)
-                this.SendGameEvent((ushort)GameModuleMessageType.AcceptingConnectionResponse, p.NetGamer);
+                this.SendGameEvent((ushort)GameModuleEvent.ConnectionAccepted, p.NetGamer);
         }
 
 

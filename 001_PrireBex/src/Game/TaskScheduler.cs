@@ -51,7 +51,7 @@ namespace PrireBex.Game
         /// <summary>
         /// Throws when every pooled record is in use, because the pool never grows.
         /// </summary>
-        public uint ScheduleTask(float delay, ScheduledTaskDelegate task, bool important)
+        public uint ScheduleTask(float delay, ScheduledTaskDelegate task, bool important = false)
         {
             if (FreeTasks.Count == 0) throw new Exception("No free tasks available!");
 

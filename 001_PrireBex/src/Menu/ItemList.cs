@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework;
 namespace PrireBex.Menu
 {
     using PrireBex.Game;
-    using PrireBex.Game.Shadows;
 
     public class ItemList : List<Item>
     {

@@ -63,7 +63,7 @@ namespace PrireBex.Menu
 			else if (SelectionChangeSoundEffect != null)
 			{
 				if (SelectionChangeSoundEffectInstance == null)
-					SelectionChangeSoundEffectInstance = SelectionChangeSoundEffect.Play();
+					SelectionChangeSoundEffectInstance = SelectionChangeSoundEffect.Play(1, 0, 0, false);
 				else
 				{
 					if (SelectionChangeSoundEffectInstance.State == SoundState.Paused)
@@ -90,7 +90,7 @@ namespace PrireBex.Menu
 			if (UseSoundEffect != null)
 			{
 				if (UseSoundEffectInstance == null)
-					UseSoundEffectInstance = UseSoundEffect.Play();
+					UseSoundEffectInstance = UseSoundEffect.Play(1, 0, 0, false);
 				else
 				{
 					if (UseSoundEffectInstance.State == SoundState.Paused)

@@ -65,7 +65,7 @@ namespace PrireBex.Menu
 			if (BackSoundEffect != null)
 			{
 				if (BackSoundEffectInstance == null)
-					BackSoundEffectInstance = BackSoundEffect.Play();
+					BackSoundEffectInstance = BackSoundEffect.Play(1, 0, 0, false);
 				else
 				{
 					if (BackSoundEffectInstance.State == SoundState.Paused)

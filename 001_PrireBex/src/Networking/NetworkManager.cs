@@ -340,7 +340,7 @@ namespace PrireBex.Networking
                     //this should never go off because we have done a lock
                     if (MessageManager.PacketWriter.Length > 0) throw new Exception("Packet writer is currently in use!");
 
-                    MessageManager.PacketWriter.Write((UInt16)SystemMessageTypes.ShadowInvokeRequest);
+                    MessageManager.PacketWriter.Write((UInt16)SystemMessageTypes.ShadowMethodInvoke);
                     for (int i = 0; i < ParentModule.ShadowManager.ActiveMethodInvokes; i++)
                     {
                         MessageManager.PacketWriter.Write(ParentModule.ShadowManager.PendingNetworkShadowMethodInvokes[i].ShadowID);

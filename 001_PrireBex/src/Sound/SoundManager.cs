@@ -102,7 +102,7 @@ namespace PrireBex.Sound
         /// <param name="volume">0.0f - 1.0f</param>
         /// <param name="loop">true/false of whether the sound should loop.</param>
         /// <returns>The SoundEffectInstance that is playing.</returns>
-        public SoundEffectInstance PlayPositionalSound(SoundEffect effect, Vector2 position, float volume, bool loop)
+        public SoundEffectInstance PlayPositionalSound(SoundEffect effect, Vector2 position, float volume, bool loop = false)
         {
             return PlayPositionalSound(effect, null, position, volume, loop);
         }
@@ -117,7 +117,7 @@ namespace PrireBex.Sound
         /// <param name="volume">0.0f - 1.0f</param>
         /// <param name="loop">true/false of whether the sound should loop.</param>
         /// <returns>The SoundEffectInstance that is playing.</returns>
-        public SoundEffectInstance PlayPositionalSound(SoundEffect effect, Entity source, float volume, bool loop)
+        public SoundEffectInstance PlayPositionalSound(SoundEffect effect, Entity source, float volume, bool loop = false)
         {
             // The start position is read from the entity now, and later updates follow the entity
             // as it moves.
@@ -170,7 +170,7 @@ namespace PrireBex.Sound
         /// <param name="position">The position the sound is coming from.</param>
         /// <param name="volume">0.0f - 1.0f</param>
         /// <param name="loop">true/false of whether the sound should loop.</param>
-        public void PlayPositionalSound(SoundEffectInstance effect, Vector2 position, float volume, bool loop)
+        public void PlayPositionalSound(SoundEffectInstance effect, Vector2 position, float volume, bool loop = false)
         {
             PlayPositionalSound(effect, null, position, volume, loop);
         }
@@ -184,7 +184,7 @@ namespace PrireBex.Sound
         /// <param name="source">The source object of the sound.</param>
         /// <param name="volume">0.0f - 1.0f</param>
         /// <param name="loop">true/false of whether the sound should loop.</param>
-        public void PlayPositionalSound(SoundEffectInstance effect, Entity source, float volume, bool loop)
+        public void PlayPositionalSound(SoundEffectInstance effect, Entity source, float volume, bool loop = false)
         {
             PlayPositionalSound(effect, source, source.Position, volume, loop);
         }

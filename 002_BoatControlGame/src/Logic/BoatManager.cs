@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PrireBex;
 using PrireBex.Drawing.Sprites;
 using PrireBex.Game;
-using PrireBex.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 using PrireBex;
-using PrireBex.Util;
 using PrireBex.Animation;
 
 namespace BoatControl.Game.Logic
@@ -433,7 +432,7 @@ namespace BoatControl.Game.Logic
                 else
                 {
                     if (CollisionWarningSoundInstance == null)
-                        CollisionWarningSoundInstance = CollisionWarningSound.Play();
+                        CollisionWarningSoundInstance = CollisionWarningSound.Play(1, 0, 0, false);
                     else if (CollisionWarningSoundInstance.State == SoundState.Stopped)
                         CollisionWarningSoundInstance.Resume();
                 }
@@ -455,7 +454,7 @@ namespace BoatControl.Game.Logic
         public void DrawForeground()
         {
             // Draw incoming boats
-            Color indicatorColor = new Color(255, 255, 255, (byte)DreamMath.Pulsate(ParentModule.ParentGame.TotalElapsedGameTime, 10.0f, 100, 255));
+            Color indicatorColor = new Color(255, 255, 255, (int)DreamMath.Pulsate(ParentModule.ParentGame.TotalElapsedGameTime, 10.0f, 100, 255));
 
             foreach (IncomingBoatIndicator indicator in IncomingBoatIndicators)
             {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using PrireBex;
 using PrireBex.Game;
 using PrireBex.Menu;
-using PrireBex.Cutscene;
 using PrireBex.Drawing;
 
 namespace BoatControl.Game.Menu

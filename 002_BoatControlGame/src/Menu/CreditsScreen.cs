@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using PrireBex;
+using PrireBex.Menu;
 using PrireBex.Game;
 using PrireBex.Animation;
 using BoatControl.Game.Effects;

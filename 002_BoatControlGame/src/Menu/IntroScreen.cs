@@ -206,7 +206,7 @@ namespace BoatControl.Game.Menu
                 }
                 else
                 {
-                    Color drawColor = new Color(0, 0, 0, (byte)(255 - TextureDrawColor.A));
+                    Color drawColor = new Color(0, 0, 0, 255 - TextureDrawColor.A);
                     ParentModule.SpriteBatch.Draw(OverlayTexture, new Rectangle(0, 0, 1280, 720), null, drawColor);    
                 }
             }

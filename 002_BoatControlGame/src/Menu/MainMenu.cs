@@ -1,6 +1,5 @@
 using PrireBex.Menu;
 using PrireBex.Game;
-using PrireBex.Input;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace BoatControl.Game.Menu

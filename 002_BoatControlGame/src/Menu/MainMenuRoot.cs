@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.GamerServices;
 using PrireBex;
 using PrireBex.Menu;
-using PrireBex.Menu.Item;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PrireBex.Game;

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using PrireBex;
 using PrireBex.Settings;
-using PrireBex.Content;
 
 namespace RabidGophers.Game
 {

@@ -196,13 +196,13 @@ namespace PrireBex.Effects.Particles
         /// module's entity factory and sets its position, looping flag and effect path. No effect
         /// instance is taken from the pool here; only the path is stored on the emitter.
         /// </summary>
-        public ParticleEmitter CreateParticleEmitter(string effect, Vector2 position, bool loop)
+        public PrireBex.Game.Entities.Objects.Emitters.ParticleEmitter CreateParticleEmitter(string effect, Vector2 position, bool loop = false)
         {
             if (this.FreeEffectInstances.Count == 0)
                 throw new Exception("No free particle effect instances.");
 
             // request particle emitter entity
-            var emitter = this.ParentModule.EntityFactory.Request(EntityTypeLibrary.GetType("ParticleEmitter"), null, 0, true, false) as ParticleEmitter;
+            var emitter = this.ParentModule.EntityFactory.Request(EntityTypeLibrary.GetType("ParticleEmitter"), null, 0, true, false) as PrireBex.Game.Entities.Objects.Emitters.ParticleEmitter;
             emitter.SetPosition(position);
             emitter.LoopEffect = loop;
             emitter.EffectPath = effect;

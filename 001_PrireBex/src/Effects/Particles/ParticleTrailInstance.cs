@@ -1,7 +1,3 @@
-using PrireBex.Effects.Emitters;
-using PrireBex.Effects.Trails;
-using PrireBex.Effects.Trails.Movers;
-using PrireBex.Effects.Trails.Spawners;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

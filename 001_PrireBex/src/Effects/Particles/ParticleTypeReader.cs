@@ -1,4 +1,3 @@
-using PrireBex.Effects.Emitters;
 using Microsoft.Xna.Framework.Content;
 using System.IO;
 

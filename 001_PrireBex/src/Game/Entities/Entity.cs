@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using PrireBex;
 using PrireBex.Networking.Sync;
 using PrireBex.Game.Objects;
-using PrireBex.Networking.Messages;
 using PrireBex.Networking;
-using PrireBex.Networking.Server;
 using PrireBex.Physics.Dynamics;
 using PrireBex.Physics.Collisions;
 using PrireBex.Game.Damage;
-using PrireBex.LuaEmbedding;
 using PrireBex.Animation;
 
 using Microsoft.Xna.Framework;

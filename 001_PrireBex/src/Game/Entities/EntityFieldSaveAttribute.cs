@@ -6,9 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 
-using PrireBex.Game.Graphics;
 using PrireBex.Game.Entities;
-using PrireBex.Game.Scripting;
 using PrireBex.Game.Damage;
 
 namespace PrireBex.Game.Entities

@@ -15,20 +15,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using PrireBex.Drawing.Sprites;
-using PrireBex.Textures;
-using PrireBex.Audio;
-using PrireBex.Drawing.Sprites.Management;
-using PrireBex.Game.Algorithms;
-using PrireBex.Game.Effects.Particles;
-using PrireBex.Game.Effects;
-using PrireBex.Game.Gadgets;
-using PrireBex.Game.Targeting;
-using PrireBex.Game.TileMaps;
 using PrireBex.Game;
 using PrireBex.Game.Damage;
 using PrireBex.Networking;
-using PrireBex.Networking.Messages;
-using PrireBex.Game.Utility;
 
 using PrireBex.Physics.Collisions;
 using PrireBex.Physics.Factories;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 
 using PrireBex.Game.Level.Layout;
 using PrireBex.Game.Level.Collision;
-using PrireBex.Game.Level.Pathfinding;
 using PrireBex.Game.Entities;
 
 namespace PrireBex.Game.Level

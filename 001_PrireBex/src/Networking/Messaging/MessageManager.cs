@@ -172,7 +172,7 @@ namespace PrireBex.Networking.Messaging
 
                 // The header is the ShadowMessage type and the shadow ID, two ushorts and 4 bytes
                 // in all. The caller writes the body into the returned writer.
-                ShadowMessageWriter.Write((ushort)NetworkMessageTypes.ShadowMessage);
+                ShadowMessageWriter.Write((ushort)SystemMessageTypes.ShadowMessage);
                 ShadowMessageWriter.Write(shadowID);
                 WritingShadowMessagePacket = true;
             }

@@ -9,24 +9,13 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 using PrireBex;
-using PrireBex.Storage;
 using PrireBex.Game;
 using PrireBex.Drawing;
-using PrireBex.Input;
-using PrireBex.Content;
 using PrireBex.Settings;
-using PrireBex.Tools;
-using PrireBex.HighScores;
 
 using RabidGophers.Game;
 using RabidGophers.Game.Logic;
-using RabidGophers.Game.Logic.GopherTag;
 using RabidGophers.Game.Logic.GopherBombs;
-using RabidGophers.Game.Logic.MeteorBurst;
-using RabidGophers.Game.Logic.PresentSmash;
-using RabidGophers.Game.Logic.SeeYaSpaceCowboy;
-using RabidGophers.Game.Characters.GopherTag;
-using RabidGophers.Game.Characters.SpaceCowboy;
 
 namespace RabidGophers.Game.Components
 {

@@ -99,11 +99,11 @@ namespace RabidGophers.Game.Logic
       Animator.Play("rabid_gopher_close_01", "rabid_gopher_close_04", false);
     }
 
-    public void Kill(byte headshot)
+    public void Kill(byte headshot = 0)
     {
       IsDead = true;
       Timer = headshot != 0 ? 1.5f : 0.0f;
-      if (Settings.Game.EnableGore)
+      if (PrireBex.Settings.Game.EnableGore)
       {
         if (headshot != 0)
         {

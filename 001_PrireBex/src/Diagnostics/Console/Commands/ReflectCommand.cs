@@ -84,7 +84,7 @@ namespace PrireBex.Diagnostics.Console.Commands
                         {
                             // string[] converts to object[], so memberVars becomes the whole
                             // argument array and {0} prints only the first segment.
-                            Console.WriteLine("Could not handle instructions: {0}", memberVars);
+                            PrireBex.Console.WriteLine("Could not handle instructions: {0}", memberVars);
                             return;
                         }
                     }
@@ -97,7 +97,7 @@ namespace PrireBex.Diagnostics.Console.Commands
                         var tempField = lastObject.GetType().GetField(memberVars[i]);
                         if (tempField == null)
                         {
-                            Console.WriteLine("Could not find reference to: {0}", memberVars);
+                            PrireBex.Console.WriteLine("Could not find reference to: {0}", memberVars);
                             return;
                         }
                         // If the value is null, the next segment's GetType or the call to Reflect
@@ -119,7 +119,7 @@ namespace PrireBex.Diagnostics.Console.Commands
             {
                 // Every exception ends here with one generic line, including ambiguous lookups and
                 // failed invocations.
-                Console.WriteLine("Error reflecting user input");
+                PrireBex.Console.WriteLine("Error reflecting user input");
             }            
         }
 
@@ -166,7 +166,7 @@ namespace PrireBex.Diagnostics.Console.Commands
             MethodInfo tempMethod = lastObject.GetType().GetMethod(methodName);
             if (tempMethod == null)
             {
-                Console.WriteLine("Could not find a method: {0}", methodName);
+                PrireBex.Console.WriteLine("Could not find a method: {0}", methodName);
                 // Returns true so that Execute does not print a second error after this one.
                 return true;
             }
@@ -184,7 +184,7 @@ namespace PrireBex.Diagnostics.Console.Commands
             // exception below reaches Execute's catch, which prints "Error reflecting user input".
             if(paramInfos.Length != paramSplit.Length)
             {
-                Console.WriteLine("Could not find method with same number of params");
+                PrireBex.Console.WriteLine("Could not find method with same number of params");
                 return true;
             }
             else throw new NotImplementedException("Need to implement handle for methods with parameters");
@@ -205,44 +205,44 @@ namespace PrireBex.Diagnostics.Console.Commands
             // and property accessors such as get_Name.
             Type t = o.GetType();
 
-            Console.WriteLine("Reflecting Object \"{0}\": {1}", objName, o.ToString());
-            Console.WriteLine();
+            PrireBex.Console.WriteLine("Reflecting Object \"{0}\": {1}", objName, o.ToString());
+            PrireBex.Console.WriteLine();
 
             if (showFields)
             {
                 FieldInfo[] fields = t.GetFields();
-                if (fields.Length > 0) Console.WriteLine("-- FIELDS ---------------------------");
+                if (fields.Length > 0) PrireBex.Console.WriteLine("-- FIELDS ---------------------------");
                 for (int i = 0; i < fields.Length; i++)
                 {
-                    Console.WriteLine("  {0} (Type: {1})", fields[i].Name, fields[i].FieldType);
+                    PrireBex.Console.WriteLine("  {0} (Type: {1})", fields[i].Name, fields[i].FieldType);
                 }
-                if (fields.Length > 0) Console.WriteLine();
+                if (fields.Length > 0) PrireBex.Console.WriteLine();
             }
 
             if (showProperties)
             {
                 var properties = t.GetProperties();
-                if (properties.Length > 0) Console.WriteLine("-- PROPERTIES -----------------------");
+                if (properties.Length > 0) PrireBex.Console.WriteLine("-- PROPERTIES -----------------------");
                 for (int i = 0; i < properties.Length; i++)
                 {
-                    Console.WriteLine("  {0} (Type: {1})", properties[i].Name, properties[i].PropertyType);
+                    PrireBex.Console.WriteLine("  {0} (Type: {1})", properties[i].Name, properties[i].PropertyType);
                 }
-                if (properties.Length > 0) Console.WriteLine();
+                if (properties.Length > 0) PrireBex.Console.WriteLine();
             }
 
             if (showMethods)
             {
                 var methods = t.GetMethods();
-                if (methods.Length > 0) Console.WriteLine("-- METHODS --------------------------");
+                if (methods.Length > 0) PrireBex.Console.WriteLine("-- METHODS --------------------------");
                 for (int i = 0; i < methods.Length; i++)
                 {
-                    Console.WriteLine("  {0}", methods[i].Name);
+                    PrireBex.Console.WriteLine("  {0}", methods[i].Name);
                 }
             }
 
             // Two blank lines separate this listing from later output.
-            Console.WriteLine();
-            Console.WriteLine();
+            PrireBex.Console.WriteLine();
+            PrireBex.Console.WriteLine();
         }
     }
 }

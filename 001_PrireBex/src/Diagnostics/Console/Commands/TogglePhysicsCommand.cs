@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework.Input;
-using PrireBex.Input;
 
 namespace PrireBex.Diagnostics.Console.Commands
 {

@@ -5,7 +5,6 @@
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PrireBex.Game.Shadows;
 
 namespace PrireBex.Effects.Post.Refraction
 {

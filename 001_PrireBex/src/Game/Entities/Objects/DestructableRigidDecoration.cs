@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using PrireBex.Game.Graphics;
 using PrireBex.Game.Entities.Objects.Emitters;
 using PrireBex.Game.Damage;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PrireBex.Game;
 using PrireBex.Game.Entities.Objects;
-using PrireBex.Operators;
 using PrireBex.Physics;
 using PrireBex.Physics.Collisions;
 using PrireBex.Physics.Factories;

@@ -204,7 +204,7 @@ namespace PrireBex.Game.Entities.Objects
                 public override void Draw()
                 {
                     if (Icon != null)
-                        ParentModule.SpriteBatch.Draw(Icon, Position.ToIntVector2(), null, Microsoft.Xna.Framework.Graphics.Color.White, Rotation, Origin, 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 1.0f);
+                        ParentModule.SpriteBatch.Draw(Icon, Position.ToIntVector2(), null, Microsoft.Xna.Framework.Color.White, Rotation, Origin, 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 1.0f);
                 }
 
                 public override void Dispose()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PrireBex.Extensions;
 using PrireBex.Game;
-using PrireBex.Operators;
 using PrireBex.Physics.Collisions;
 using PrireBex.Physics.Factories;
 using Microsoft.Xna.Framework;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
-using PrireBex.Game.Entities.StaticEntities;
-using PrireBex.Game.Level.Sections;
 using PrireBex.Physics.Collisions;
 using PrireBex.Physics.Dynamics;
 using PrireBex.Drawing;

@@ -36,13 +36,13 @@ namespace PrireBex.Game.Objects.Devices
         {
             this.DeviceLibrary = new DeviceList[4];
 
-            this.DeviceLibrary[(byte)DeviceUsageType.Primary] =
+            this.DeviceLibrary[(byte)DeviceUsageType.ButtonA] =
                 new DeviceList(DeviceList.DeviceListMode.PrimaryListSort);
-            this.DeviceLibrary[(byte)DeviceUsageType.Alt1] =
+            this.DeviceLibrary[(byte)DeviceUsageType.ButtonB] =
                 new DeviceList(DeviceList.DeviceListMode.UsagePrioritySort);
-            this.DeviceLibrary[(byte)DeviceUsageType.Alt2] =
+            this.DeviceLibrary[(byte)DeviceUsageType.ButtonX] =
                 new DeviceList(DeviceList.DeviceListMode.UsagePrioritySort);
-            this.DeviceLibrary[(byte)DeviceUsageType.Special] =
+            this.DeviceLibrary[(byte)DeviceUsageType.ButtonY] =
                 new DeviceList(DeviceList.DeviceListMode.UsagePrioritySort);
         }
 
@@ -88,17 +88,17 @@ namespace PrireBex.Game.Objects.Devices
 
         public virtual void HandleInput(PlayerInput input, float elapsed)
         {
-            if (input.ButtonA.IsPressed && DeviceLibrary[(byte)DeviceUsageType.Primary].SelectedDevice != null)
-                DeviceLibrary[(byte)DeviceUsageType.Primary].SelectedDevice.Use(elapsed, input);
+            if (input.ButtonA.IsPressed && DeviceLibrary[(byte)DeviceUsageType.ButtonA].SelectedDevice != null)
+                DeviceLibrary[(byte)DeviceUsageType.ButtonA].SelectedDevice.Use(elapsed, input);
 
-            if (input.ButtonB.IsPressed && DeviceLibrary[(byte)DeviceUsageType.Alt1].SelectedDevice != null)
-                DeviceLibrary[(byte)DeviceUsageType.Alt1].SelectedDevice.Use(elapsed, input);
+            if (input.ButtonB.IsPressed && DeviceLibrary[(byte)DeviceUsageType.ButtonB].SelectedDevice != null)
+                DeviceLibrary[(byte)DeviceUsageType.ButtonB].SelectedDevice.Use(elapsed, input);
 
-            if (input.ButtonX.IsPressed && DeviceLibrary[(byte)DeviceUsageType.Alt2].SelectedDevice != null)
-                DeviceLibrary[(byte)DeviceUsageType.Alt2].SelectedDevice.Use(elapsed, input);
+            if (input.ButtonX.IsPressed && DeviceLibrary[(byte)DeviceUsageType.ButtonX].SelectedDevice != null)
+                DeviceLibrary[(byte)DeviceUsageType.ButtonX].SelectedDevice.Use(elapsed, input);
 
-            if (input.ButtonY.IsPressed && DeviceLibrary[(byte)DeviceUsageType.Special].SelectedDevice != null)
-                DeviceLibrary[(byte)DeviceUsageType.Special].SelectedDevice.Use(elapsed, input);
+            if (input.ButtonY.IsPressed && DeviceLibrary[(byte)DeviceUsageType.ButtonY].SelectedDevice != null)
+                DeviceLibrary[(byte)DeviceUsageType.ButtonY].SelectedDevice.Use(elapsed, input);
         }
 
         public void Update(float elapsed)

@@ -15,7 +15,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         NM_RequestEntityInitialSync Message;
 
         public MH_RequestEntityInitialSync(GameModule pg)
-            : base((ushort)NetworkMessageTypes.RequestEntityInitialSync)
+            : base((ushort)SystemMessageTypes.RequestEntityInitialSync)
         {
             ParentModule = pg;
             Message = new NM_RequestEntityInitialSync();

@@ -9,7 +9,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private GameModule ParentGame;
 
         public MH_ShadowMessage(GameModule pg)
-            : base(NetworkMessageType.ShadowMessage)
+            : base((ushort)SystemMessageTypes.ShadowMessage)
         {
             ParentGame = pg;
         }
@@ -18,7 +18,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         {
             while (reader.Position != reader.Length)
             {
-                uint id = reader.ReadUInt16();
+                ushort id = reader.ReadUInt16();
                 if (!ParentGame.ShadowManager.ActiveShadows.ContainsKey(id))
                 {
                     return;

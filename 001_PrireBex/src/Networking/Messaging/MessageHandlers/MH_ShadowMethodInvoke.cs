@@ -9,7 +9,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private GameModule ParentGame;
 
         public MH_ShadowMethodInvoke(GameModule pg)
-            : base(NetworkMessageType.ShadowMethodInvoke)
+            : base((ushort)SystemMessageTypes.ShadowMethodInvoke)
         {
             ParentGame = pg;
         }
@@ -18,7 +18,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         {
             while (reader.Position != reader.Length)
             {
-                uint id = reader.ReadUInt16();
+                ushort id = reader.ReadUInt16();
                 string method = reader.ReadString();
                 ParentGame.ShadowManager.ExecuteLocalShadowMethod(id, method);
             }

@@ -30,7 +30,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         /// </summary>
         int ReadStartPosition = 0;
 
-        public MH_ShadowSyncRequest(GameModule pg) : base((ushort)DreamscapeSystemMessages.ShadowSyncRequest)
+        public MH_ShadowSyncRequest(GameModule pg) : base((ushort)SystemMessageTypes.ShadowSyncRequest)
         {
             ParentGame = pg;
         }

@@ -22,7 +22,7 @@ namespace PrireBex.Networking.Messaging.Messages
         public byte GamerID;
         public int[] Settings;
 
-        public NM_PlayerSettings() : base(NetworkMessageType.PlayerSettings) { }
+        public NM_PlayerSettings() : base((ushort)SystemMessageTypes.PlayerSettings) { }
 
         public override void Read(PacketReader reader)
         {

@@ -13,7 +13,7 @@ namespace PrireBex.Networking.Messaging.Messages
         public List<ushort> AwardsToUnlock = new List<ushort>();
         public bool IgnoreAnnouncement;
 
-        public NM_UnlockAwards() : base((ushort)DreamscapeSystemMessages.UnlockAwards) { }
+        public NM_UnlockAwards() : base((ushort)SystemMessageTypes.UnlockAwards) { }
 
         public override void Read(PacketReader reader)
         {

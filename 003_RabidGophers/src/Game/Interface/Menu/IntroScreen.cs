@@ -315,7 +315,7 @@ namespace RabidGophers.Game.Interface.Menu
         if (TextureDrawColor.A == 255)
         {
           // draw press A
-          ParentModule.SpriteBatch.Draw(PressATexture, new Vector2(750, 170), null, new Color(255, 255, 255, (byte)DreamMath.Pulsate(ParentModule.ParentGame.TotalElapsedGameTime, 15, 100, 255)));
+          ParentModule.SpriteBatch.Draw(PressATexture, new Vector2(750, 170), null, new Color(255, 255, 255, (int)DreamMath.Pulsate(ParentModule.ParentGame.TotalElapsedGameTime, 15, 100, 255)));
         }
       }
     }

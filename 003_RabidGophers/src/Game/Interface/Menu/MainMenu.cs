@@ -2,7 +2,6 @@ using System;
 using PrireBex.Drawing;
 using PrireBex.Game;
 using PrireBex.Menu;
-using PrireBex.StateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

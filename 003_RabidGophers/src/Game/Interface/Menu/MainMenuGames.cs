@@ -87,7 +87,7 @@ namespace RabidGophers.Game.Interface.Menu
         if (Guide.IsTrialMode)
         {
           ButtonBindingCollection responses = new ButtonBindingCollection();
-          responses.CreateBinding(ButtonType.Action, delegate()
+          responses.CreateBinding(ButtonType.A, delegate()
           {
             if (Guide.IsTrialMode && !Guide.IsVisible)
             {
@@ -115,7 +115,7 @@ namespace RabidGophers.Game.Interface.Menu
         if (Guide.IsTrialMode)
         {
           ButtonBindingCollection responses = new ButtonBindingCollection();
-          responses.CreateBinding(ButtonType.Action, delegate()
+          responses.CreateBinding(ButtonType.A, delegate()
           {
             if (Guide.IsTrialMode && !Guide.IsVisible)
             {

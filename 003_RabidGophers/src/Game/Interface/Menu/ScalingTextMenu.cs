@@ -210,7 +210,7 @@ namespace RabidGophers.Game.Interface.Menu
                         byte colorValue = (byte)MathHelper.Clamp(MathHelper.Lerp(NormalColor.R, ActiveColor.R, SelectionLerp),
                             0, 255);
 
-                        Color color = new Color(colorValue, colorValue, colorValue, 255);
+                        Color color = new Color(colorValue, colorValue, colorValue, (byte)255);
 
                         sb.DrawString(Font, ItemNames[ItemIndex], position, color, 0, Vector2.Zero, scalar,
                             SpriteEffects.None,

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using PrireBex;
-using PrireBex.Content;
 using PrireBex.Game;
 using RabidGophers.Game.Logic;
 

@@ -284,7 +284,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
                         #region [> HANDLE INPUT <]
 
                         ButtonType input_button = GetInputButton();
-                        if (input_button != ButtonType.NONE)
+                        if (input_button != ButtonType.None)
                         {
                             if (Bombs[InputIndex].ActiveButton == input_button)
                             {
@@ -322,7 +322,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
                                             Gophers[index].Kill(0);
 
                                             // Particles
-                                            if (Settings.Game.EnableGore)
+                                            if (PrireBex.Settings.Game.EnableGore)
                                             {
                                                 switch (RandomSoundIndex())
                                                 {
@@ -509,7 +509,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
             else if (GameModule.MasterPlayerInput.ButtonY.IsNewlyPressed)
                 return ButtonType.Y;
 
-            return ButtonType.NONE;
+            return ButtonType.None;
         }
 
         public override void Draw()

@@ -7,7 +7,6 @@ using PrireBex.Animation;
 using PrireBex.Game;
 using PrireBex.Game.Entities.Objects.Emitters;
 using PrireBex.Game.Level;
-using PrireBex.Scripting.GameText;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

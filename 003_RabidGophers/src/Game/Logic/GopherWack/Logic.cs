@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 
-using RabidGophers.Game.Entities.GopherWack;
 
 using PrireBex.Game;
 using PrireBex.Game.Entities.Objects.Emitters;
@@ -15,7 +14,6 @@ using PrireBex.Game.Level;
 using PrireBex.Animation;
 using PrireBex.Drawing;
 using PrireBex.Drawing.Sprites;
-using PrireBex.Game.Level.Geometry.Graphical;
 
 namespace RabidGophers.Game.Logic.GopherWack
 {
@@ -92,7 +90,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 		#endregion
 
 		#region Misc
-		public new bool IsActive { get; protected set; }
+		public bool IsActive { get; protected set; }
 
 		private bool IsJumping = false;
 		private bool IsGunJammed = false;
@@ -332,7 +330,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 								gopher.Timer += (elapsed * gopher.AnimationSpeed);
 								gopher.Position = gopher.AnimationCurve.Evaluate(gopher.Timer);
 
-								if (Settings.Game.EnableGore)
+								if (PrireBex.Settings.Game.EnableGore)
 								{
 									//Check if the gopher should bite the hamster
 									if (gopher.IsMouthOpen && gopher.Timer >= 0.5f)
@@ -461,7 +459,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 					b.IsPaused = false;
 					b.Kill();
 
-					if (Settings.Game.EnableGore)
+					if (PrireBex.Settings.Game.EnableGore)
 					{
 						ShotgunGoreSound.Play();
 						ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(@"Particles\gopher_shoot", b.AnimationCurve.Evaluate(0.0f), false);

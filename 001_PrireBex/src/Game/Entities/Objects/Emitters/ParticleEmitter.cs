@@ -4,7 +4,6 @@ using PrireBex.Effects.Particles;
 using PrireBex.Game;
 using PrireBex.Game.Entities;
 using PrireBex.Game.Entities.Objects;
-using PrireBex.Operators;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

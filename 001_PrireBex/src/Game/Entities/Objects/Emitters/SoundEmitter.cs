@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PrireBex.Game.Entities;
 using PrireBex.Game.Entities.Objects;
-using PrireBex.Operators;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

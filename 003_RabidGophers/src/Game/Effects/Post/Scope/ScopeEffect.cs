@@ -3,6 +3,7 @@ using PrireBex.Effects.Post;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using PrireBex.Game;
+using PrireBex;
 
 namespace RabidGophers.Game.Effects.Post.Scope
 {
