@@ -55,7 +55,10 @@ namespace PrireBex
             OkCancelText.Initialize(parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System"), parent.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\default_button_font"));
             OkCancelText.Text = "[A] OK [B] Cancel";
 
-            // Instantiate anything we have to here.
+            // Instantiate anything we have to here. A later module's call replaces the instances,
+            // so the old ones leave the free queue (else it never counts back to "none shown").
+            FreeInstances.Clear();
+            IsVisible = false;
             for (int i = 0; i < Instances.Length; i++)
             {
                 Instances[i] = new MessageBoxInstance();

@@ -240,20 +240,24 @@ namespace PrireBex
         /// </summary>
         public void CombineWith(Rectangle rect)
         {
+            // Right and Bottom are read before X and Y move, as they follow X and Y.
+            float right = Math.Max(Right, rect.Right), bottom = Math.Max(Bottom, rect.Bottom);
             X = Math.Min(X, rect.X);
             Y = Math.Min(Y, rect.Y);
             
-            Right = Math.Max(Right, rect.Right);
-            Bottom = Math.Max(Bottom, rect.Bottom);
+            Right = right;
+            Bottom = bottom;
         }
 
         public void CombineWith(RectangleF rect)
         {
+            // Right and Bottom are read before X and Y move, as they follow X and Y.
+            float right = Math.Max(Right, rect.Right), bottom = Math.Max(Bottom, rect.Bottom);
             X = Math.Min(X, rect.X);
             Y = Math.Min(Y, rect.Y);
 
-            Right = Math.Max(Right, rect.Right);
-            Bottom = Math.Max(Bottom, rect.Bottom);
+            Right = right;
+            Bottom = bottom;
         }
 
         #endregion

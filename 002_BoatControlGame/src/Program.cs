@@ -10,6 +10,8 @@ using PrireBex.Game;
 using PrireBex.Drawing;
 using PrireBex.Extensions;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("BoatControlGame.Tests")]
+
 namespace BoatControl.Game
 {
     /// <summary>

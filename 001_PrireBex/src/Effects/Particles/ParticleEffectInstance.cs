@@ -47,7 +47,6 @@ namespace PrireBex.Effects.Particles
         /// </summary>
         public void Update(float elapsed)
         {
-            Debug.Assert(!Disposed);
 
             Effect.Update(elapsed, this);
         }

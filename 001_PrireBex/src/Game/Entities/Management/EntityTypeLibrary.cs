@@ -31,14 +31,15 @@ namespace PrireBex.Game.Entities.Management
         }
 
         /// <summary>
-        /// Creates a lookup value for some entity type
+        /// Creates a lookup value for some entity type; linking a name again to the same type (every
+        /// new GameModule adds the default plugin) changes nothing
         /// </summary>
         /// <param name="eName">The name of the type</param>
         /// <param name="eType">The EntityType identifier of the type</param>
         public static void CreateLookup(String eName, ushort eType)
         {
-            if (EntityTypeLookup.ContainsKey(eName)) throw new Exception("EntityType already linked to this name!");
-            EntityTypeLookup.Add(eName, eType);
+            if (EntityTypeLookup.ContainsKey(eName) && EntityTypeLookup[eName] != eType) throw new Exception("EntityType already linked to this name!");
+            EntityTypeLookup[eName] = eType;
         }
 
         /// <summary>

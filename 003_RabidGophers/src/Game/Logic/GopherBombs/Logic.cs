@@ -516,7 +516,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
         {
             if (IsActive)
             {
-                ParentModule.SpriteBatch.Begin();
+                ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
                 BackgroundMission.Level.Layout.DrawBackground(ParentModule.SpriteBatch, BackgroundMission.Level.Resources, Clip, true, true);
                 ParentModule.SpriteBatch.Draw(HillsLayer1Texture, Vector2.Zero, Color.White);

@@ -569,7 +569,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 			{
 				if(IsActive)
 				{
-					ParentModule.SpriteBatch.Begin();
+					ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 					{
 						this.BackgroundMission.Level.Layout.DrawBackground(ParentModule.SpriteBatch, this.BackgroundMission.Level.Resources, this.Clip, true, true);
 						ParentModule.SpriteBatch.Draw(this.GardenLayer1Texture, new Vector2(0f, 51f), Color.White);

@@ -491,7 +491,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 		{
 			if (IsActive)
 			{
-				ParentModule.SpriteBatch.Begin();
+				ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
 				//Background
 				BackgroundMission.Level.Layout.DrawBackground(ParentModule.SpriteBatch, BackgroundMission.Level.Resources, Clip, true, true);
