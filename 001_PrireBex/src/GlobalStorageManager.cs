@@ -61,8 +61,8 @@ namespace PrireBex
 		}
 
 		/// <summary>
-		/// Created on the first async request and reused after that; StartAsyncThread never creates
-		/// a second one.
+		/// Created on the first async request and reused after that; StartAsyncThread creates
+		/// another only once IsRunning has ended it.
 		/// </summary>
 		private static Thread AsyncStorageThread = null;
 
@@ -73,10 +73,12 @@ namespace PrireBex
 
 		private static void StartAsyncThread()
 		{
-			// Only the first call creates the thread; later requests rely on the already running
+			// Only the first call creates the thread, or a call after a module's Dispose ended it
+			// (a later module still needs storage); later requests rely on the already running
 			// loop to find them in the queue.
-			if(AsyncStorageThread == null)
+			if(AsyncStorageThread == null || !AsyncStorageThread.IsAlive)
 			{
+				IsRunning = true;
 				var ts = new ThreadStart(() => {
 					Thread.CurrentThread.SetProcessorAffinity(3);
 

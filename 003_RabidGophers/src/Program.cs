@@ -1,3 +1,5 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RabidGophers.Tests")]
+
 namespace RabidGophers
 {
     static class Program

@@ -39,25 +39,16 @@ namespace Microsoft.Xna.Framework.Graphics
     public static class Xna31GraphicsExtensions
     {
         /// <summary>
-        /// XNA 3.1 SpriteBlendMode.Additive: source scaled by its (non-premultiplied) alpha, added to the target.
-        /// </summary>
-        private static readonly BlendState Additive31 = new BlendState
-        {
-            ColorSourceBlend = Blend.SourceAlpha,
-            AlphaSourceBlend = Blend.SourceAlpha,
-            ColorDestinationBlend = Blend.One,
-            AlphaDestinationBlend = Blend.One,
-        };
-
-        /// <summary>
-        /// XNA 3.1 sprites carry non-premultiplied alpha, so AlphaBlend is MonoGame's NonPremultiplied.
+        /// XNA 3.1 sprites carry non-premultiplied alpha, so AlphaBlend is MonoGame's NonPremultiplied;
+        /// Additive (source scaled by its alpha, added to the target) is MonoGame's Additive, a shared
+        /// state that, unlike a BlendState made here, binds to every graphics device.
         /// </summary>
         private static BlendState ToBlendState(SpriteBlendMode blendMode)
         {
             switch (blendMode)
             {
                 case SpriteBlendMode.None: return BlendState.Opaque;
-                case SpriteBlendMode.Additive: return Additive31;
+                case SpriteBlendMode.Additive: return BlendState.Additive;
                 default: return BlendState.NonPremultiplied;
             }
         }

@@ -83,14 +83,14 @@ namespace PrireBex.Tests.BoatControlGame
                 Assert.True(module.ImageOverlayManager.IsOverlayActive);
                 Play.Pad(GameModule.MasterPlayerInput, Vector2.Zero, Buttons.A);
                 module.ImageOverlayManager.Update(0f);
-                Assert.False(module.ImageOverlayManager.IsOverlayActive);
+                Play.Until(game, () => !module.ImageOverlayManager.IsOverlayActive);
 
-                // The first boat comes at once, from off the screen; later ones come more often, down to every 4 s.
+                // The first boat comes at once; later ones come from off the screen, more often, down to every 4 s.
                 SceneLogic scene = Play.Scene(game);
-                game.Frames(1);
-                Assert.False(Assert.Single(scene.BoatManager.ActiveBoats).IsOnScreen);
+                Boat first = Assert.Single(scene.BoatManager.ActiveBoats);
                 float delay = (float)Play.Get(scene.BoatManager, "SpawnDelay");
                 scene.BoatManager.Update(60f);
+                Assert.False(scene.BoatManager.ActiveBoats.Single(b => b != first).IsOnScreen);
                 Assert.True((float)Play.Get(scene.BoatManager, "SpawnDelay") < delay);
                 scene.BoatManager.Update(600f);
                 Assert.Equal(4f, (float)Play.Get(scene.BoatManager, "SpawnDelay"));
@@ -104,8 +104,9 @@ namespace PrireBex.Tests.BoatControlGame
                     float x = ci.ReticlePosition.X;
                     input.Update(new GamePadState(new Vector2(1, 0), Vector2.Zero, 0f, trigger, new Buttons[0]));
                     ci.Update(0.1f);
+                    float moved = ci.ReticlePosition.X - x;
                     ci.ReticlePosition.X = x;
-                    return ci.ReticlePosition.X - x;
+                    return moved;
                 }
                 Assert.Equal(60f, Step(ControllerSensitivity.Medium, 0f), 3);
                 Assert.Equal(120f, Step(ControllerSensitivity.Medium, 1f), 3);

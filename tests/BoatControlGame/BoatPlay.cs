@@ -112,7 +112,7 @@ namespace PrireBex.Tests.BoatControlGame
             game.Frames(1);
             Pad(GameModule.MasterPlayerInput, Vector2.Zero, Buttons.A);
             module.ImageOverlayManager.Update(0f);
-            Until(game, () => !module.ImageOverlayManager.IsChangeActive);
+            Until(game, () => !module.ImageOverlayManager.IsOverlayActive);
             return Scene(game);
         }
     }

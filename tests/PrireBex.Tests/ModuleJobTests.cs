@@ -9,7 +9,9 @@ using Microsoft.Xna.Framework.Input;
 using PrireBex.Animation;
 using PrireBex.Drawing;
 using PrireBex.Game;
+using PrireBex.Game.Level;
 using PrireBex.Game.Logic;
+using PrireBex.Game.Spawn;
 using PrireBex.Menu;
 using Xunit;
 
@@ -103,7 +105,7 @@ namespace PrireBex.Tests
             }
         }
 
-        public class Menu
+        public class Menus
         {
             private sealed class TestMenu : ScreenSet
             {
@@ -161,7 +163,7 @@ namespace PrireBex.Tests
             }
         }
 
-        public class MessageBox
+        public class MessageBoxes
         {
             /// <summary>
             /// The pad cannot be pressed in a test, so the answer is put in the player's input and handed to
@@ -357,8 +359,8 @@ namespace PrireBex.Tests
         {
             private const int Width = 256, Height = 64;
 
-            /// <summary>Draws into an off-screen target and returns the drawn pixels cropped to what was drawn.</summary>
-            private static Color[,] Render(GraphicsDevice device, Action<SpriteBatch> draw)
+            /// <summary>Draws into an off-screen target and returns the drawn rows, cropped to what was drawn.</summary>
+            private static Color[][] Render(GraphicsDevice device, Action<SpriteBatch> draw)
             {
                 var pixels = new Color[Width * Height];
                 using (var target = new RenderTarget2D(device, Width, Height))
@@ -376,11 +378,9 @@ namespace PrireBex.Tests
                 var drawn = Enumerable.Range(0, pixels.Length).Where(i => pixels[i].A != 0).ToList();
                 int left = drawn.Min(i => i % Width), right = drawn.Max(i => i % Width);
                 int top = drawn.Min(i => i / Width), bottom = drawn.Max(i => i / Width);
-                var crop = new Color[right - left + 1, bottom - top + 1];
-                for (int x = left; x <= right; x++)
-                    for (int y = top; y <= bottom; y++)
-                        crop[x - left, y - top] = pixels[y * Width + x];
-                return crop;
+                return Enumerable.Range(top, bottom - top + 1)
+                    .Select(y => pixels.Skip(y * Width + left).Take(right - left + 1).ToArray())
+                    .ToArray();
             }
 
             [Fact]
@@ -403,9 +403,31 @@ namespace PrireBex.Tests
                     text.Text = "[A]";
                     text.DrawShadow = false;
                     text.Position = new Vector2(8f, 8f);
-                    Color[,] drawnTag = Render(game.GraphicsDevice, sb => text.Draw(sb, Color.White));
-                    Color[,] glyph = Render(game.GraphicsDevice, sb => sb.DrawString(buttons, "'", new Vector2(8f, 8f), Color.White));
+                    Color[][] drawnTag = Render(game.GraphicsDevice, sb => text.Draw(sb, Color.White));
+                    Color[][] glyph = Render(game.GraphicsDevice, sb => sb.DrawString(buttons, "'", new Vector2(8f, 8f), Color.White));
                     Assert.Equal(glyph, drawnTag);
+                }
+            }
+        }
+
+        public class MissionLoading
+        {
+            [Fact]
+            public void MissionFromContentSetsGravityLoadsItsSheetAndPlacesItsEntities()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    GameModule module = game.ActiveModule;
+                    Mission mission = module.Content.Load<Mission>(ResourcePool.Level, "TestData\\Mission");
+                    mission.Load(module);
+
+                    Assert.Equal(new Vector2(0f, 300f), module.PhysicsSimulator.Gravity);
+                    Assert.Equal(new[] { 7, 9 }, mission.MissionSettings);
+                    Assert.Single(mission.Level.Resources.ActiveSpriteSheets);
+                    Assert.Equal(new Rectangle(0, 0, 2, 2), mission.Level.Layout.LayoutBlocks[0].SourceRectangle);
+                    var spawn = Assert.IsType<PlayerSpawnPoint>(Assert.Single(module.EntityManager.ActiveEntities));
+                    Assert.Equal((byte)2, spawn.Team);
                 }
             }
         }

@@ -32,6 +32,10 @@ namespace PrireBex.Tests
 
         public void Dispose()
         {
+            // The caller's part on leaving: both machines leave the session, the module it made disposed.
+            Client.NetworkManager.LeaveGame();
+            Host.NetworkManager.LeaveGame();
+            Client.Dispose();
             Guide.SimulateTrialMode = true;
             Player.DefaultAwardList.Clear();
             System.Environment.SetEnvironmentVariable("SAVE_DIR", null);
@@ -75,10 +79,15 @@ namespace PrireBex.Tests
             Assert.True(condition());
         }
 
+        /// <summary>The game runs the host's module; the joining module is made on the same game.</summary>
+        private TestGame NewGame()
+        {
+            return Game = new TestGame(g => { Client = new NetModule(g); return Host = new NetModule(g); });
+        }
+
         /// <summary>Starts both modules, hosts a system link session on one and joins it from the other.</summary>
         private void Connect()
         {
-            Game = new TestGame(g => { Client = new NetModule(g); return Host = new NetModule(g); });
             Step(4);
 
             Host.NetworkManager.CreateSystemLinkGame(1, 4);
@@ -88,14 +97,6 @@ namespace PrireBex.Tests
             Assert.True(joined);
         }
 
-        private void Disconnect()
-        {
-            Client.NetworkManager.LeaveGame();
-            Host.NetworkManager.LeaveGame();
-            Client.Dispose();
-            Game.Dispose();
-        }
-
         private static Player Local(GameModule m) { return m.Players.GetPlayer(PlayerIndex.One); }
 
         private static Player RemoteOf(GameModule m, Player p) { return m.Players.GetPlayer(p.NetGamer.Id); }
@@ -103,9 +104,9 @@ namespace PrireBex.Tests
         [Fact]
         public void JoiningMachineIsAcceptedSyncedAndKeptInStep()
         {
-            Connect();
-            try
+            using (NewGame())
             {
+                Connect();
                 var host = Local(Host);
                 host.SetSetting(1, 9);
                 host.UnlockAward(1);
@@ -126,6 +127,8 @@ namespace PrireBex.Tests
                 Assert.True(shadow.IsNetworkShadow);
                 e.SetPosition(new Vector2(250, 100));
                 StepUntil(() => shadow.Position == new Vector2(250, 100));
+                e.InvokeMethodOnNetworkShadows("Remove");
+                StepUntil(() => shadow.IsFlaggedForRemoval);
 
                 // Score and new awards reach the other machine; a new award is announced there.
                 host.GiveScore(5, false);
@@ -134,19 +137,20 @@ namespace PrireBex.Tests
                 StepUntil(() => hostOnClient.TotalScore == 5 && hostOnClient.Awards[1].Unlocked);
                 Assert.Equal(1, hostOnClient.TotalKills);
                 Assert.Equal(new ushort[] { 2 }, Client.Announced);
-            }
-            finally
-            {
-                Disconnect();
+
+                // A machine leaving takes its player out of the other machine's game.
+                byte clientId = Local(Client).NetGamer.Id;
+                Client.NetworkManager.LeaveGame();
+                StepUntil(() => Host.Players.GetPlayer(clientId) == null);
             }
         }
 
         [Fact]
-        public void OnlyTheHostSendsEventsAndOnlyLocalPlayersSetSettings()
+        public void JoiningMachineMayNotActForOthersAndEndsWithTheHost()
         {
-            Connect();
-            try
+            using (NewGame())
             {
+                Connect();
                 StepUntil(() => Client.HasConnectionBeenAccepted && RemoteOf(Client, Local(Host)) != null);
 
                 Assert.Throws<Exception>(() => Client.SendGameEvent((LocalNetworkGamer)Local(Client).NetGamer, 1));
@@ -157,10 +161,6 @@ namespace PrireBex.Tests
                 Host.NetworkManager.LeaveGame();
                 StepUntil(() => !Client.HasConnectionBeenAccepted);
                 Assert.Single(Client.Players);
-            }
-            finally
-            {
-                Disconnect();
             }
         }
     }

@@ -68,6 +68,7 @@ namespace PrireBex.Tests
             using (var game = new TestGame(g => module = new AwardModule(g)))
             {
                 var p = StartPlayer(game);
+                Assert.False(MessageBox.IsVisible);
 
                 p.UnlockAward(1);
                 p.UnlockAward(1);
@@ -102,6 +103,34 @@ namespace PrireBex.Tests
                 Assert.True(p.Awards[1].Unlocked);
                 Assert.Equal(42, p.Settings[3]);
                 Assert.Empty(module.Announced);
+            }
+        }
+
+        [Fact]
+        public void GameSettingsAreSavedInTheGamesContainer()
+        {
+            var file = Path.Combine(SaveDir, "PrireBexTests", "settings_cache.dat");
+            using (var game = new TestGame(g => new TestModule(g)))
+            {
+                // The game loads and saves them from its update, through the storage thread.
+                Action<Func<bool>> runUntil = done =>
+                {
+                    for (int i = 0; i < 100 && !done(); i++)
+                    {
+                        game.Frames(1);
+                        System.Threading.Thread.Sleep(20);
+                    }
+                    Assert.True(done());
+                };
+                runUntil(() => PrireBex.Settings.Game.IsLoaded);
+
+                PrireBex.Settings.Game.EnableGore = false;
+                runUntil(() => !PrireBex.Settings.Game.IsSaveRequired);
+                Assert.Equal(0, File.ReadAllBytes(file)[9]);
+
+                PrireBex.Settings.Game.EnableGore = true;
+                runUntil(() => !PrireBex.Settings.Game.IsSaveRequired);
+                Assert.Equal(1, File.ReadAllBytes(file)[9]);
             }
         }
 

@@ -58,8 +58,8 @@ namespace PrireBex.Animation
         {
             offset += CurrentFrameIndex;
             // Wraps past the end back into the range: with start 4, end 7, current 6 and offset 3,
-            // the sum 9 becomes 9 - 7 + 4 = 6.
-            if (offset > AnimationEndFrame) offset = offset - AnimationEndFrame + AnimationStartFrame;
+            // the sum 9 becomes 9 - 7 - 1 + 4 = 5 (frames 7, 4, 5).
+            if (offset > AnimationEndFrame) offset = offset - AnimationEndFrame - 1 + AnimationStartFrame;
             return SpriteSheet.SourceRectangle(offset);
         }
 

@@ -217,9 +217,11 @@ namespace PrireBex.Sound
             float pan = MathHelper.Clamp((position.X - Listener.X) / C_MAX_LISTEN_DISTANCE, -1.0f, 1.0f);
 
             // The slot records the caller's own instance, so later updates drive that instance's
-            // volume and pan.
+            // volume and pan; it starts with those of its new position.
             PositionalSoundInstance pos_sound = FreePositionalSounds.Dequeue();
             pos_sound.SoundEffectInstance = effect;
+            effect.Volume = initial_vol;
+            effect.Pan = pan;
             // Paused and stopped instances are both started through Resume.
             if (pos_sound.SoundEffectInstance.State == SoundState.Paused
                 || pos_sound.SoundEffectInstance.State == SoundState.Stopped)

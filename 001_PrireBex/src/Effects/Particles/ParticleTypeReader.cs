@@ -34,7 +34,8 @@ namespace PrireBex.Effects.Particles
             existingInstance.RedTintVariation = input.ReadObject<LinearProperty>();
             existingInstance.Spin = input.ReadObject<LinearProperty>();
             existingInstance.SpinVariation = input.ReadObject<LinearProperty>();
-            existingInstance.TextureName = Path.GetFileNameWithoutExtension(input.ReadString());
+            // Names saved on Windows separate folders with a backslash, which Path does not split here.
+            existingInstance.TextureName = Path.GetFileNameWithoutExtension(input.ReadString().Replace('\\', '/'));
             existingInstance.Velocity = input.ReadObject<LinearProperty>();
             existingInstance.VelocityVariation = input.ReadObject<LinearProperty>();
             existingInstance.Weight = input.ReadObject<LinearProperty>();

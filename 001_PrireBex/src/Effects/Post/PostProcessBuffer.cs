@@ -15,14 +15,14 @@ namespace PrireBex.Effects.Post
             CurrentScreenTexture = new ResolveTexture2D(ParentModule.ParentGame.GraphicsDevice, ParentModule.ParentGame.GraphicsDevice.PresentationParameters.BackBufferWidth, ParentModule.ParentGame.GraphicsDevice.PresentationParameters.BackBufferHeight, 1, ParentModule.ParentGame.GraphicsDevice.PresentationParameters.BackBufferFormat);
         }
         // Resolves the backbuffer into a texture. If requested, by default... will replace the backbuffer in the set rendertarget. We break this functionality down
-        // just like the ScreenPass object does
+        // just like the ScreenPass object does. The replacement covers only the current viewport's part of the screen.
         public void ResolveScreenTexture(bool replaceBackBuffer)
         {
             ParentModule.ParentGame.GraphicsDevice.ResolveBackBuffer(CurrentScreenTexture);
             if (replaceBackBuffer)
             {
                 ParentModule.SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
-                ParentModule.SpriteBatch.Draw(CurrentScreenTexture, Vector2.Zero, Color.White);
+                ParentModule.SpriteBatch.Draw(CurrentScreenTexture, Vector2.Zero, ParentModule.ParentGame.GraphicsDevice.Viewport.Bounds, Color.White);
                 ParentModule.SpriteBatch.End();
             }
 

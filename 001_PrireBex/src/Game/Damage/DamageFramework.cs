@@ -53,9 +53,12 @@ namespace PrireBex.Game.Damage
 
         public static void ApplyRadiusDamage(UInt16 damage, Vector2 source, float radius, bool enableAttenuation, Entity e)
         {
-            for (int i = 0; i < ActiveModules.Count; i++)
+            // Walks a copy: a module destroyed here may unregister (a trigger and the entities it
+            // removes), which would shift the list and skip the next module.
+            DamageModule[] modules = ActiveModules.ToArray();
+            for (int i = 0; i < modules.Length; i++)
             {
-                AABB box = ActiveModules[i].GetParentEntityBoundingBox();
+                AABB box = modules[i].GetParentEntityBoundingBox();
                 Vector2 closestPoint = new Vector2(MathHelper.Clamp(source.X, box.Min.X, box.Max.X), MathHelper.Clamp(source.Y, box.Min.Y, box.Max.Y));
                 float distance = Vector2.Distance(source, closestPoint);
 
@@ -64,10 +67,10 @@ namespace PrireBex.Game.Damage
                     if (enableAttenuation)
                     {
                         float multiplier = MathHelper.Clamp(1 - distance / radius, 0, 1);
-                        ActiveModules[i].ApplyDamage((UInt16)Math.Round((damage * multiplier)), e);
+                        modules[i].ApplyDamage((UInt16)Math.Round((damage * multiplier)), e);
                     }
                     else
-                        ActiveModules[i].ApplyDamage(damage, e);
+                        modules[i].ApplyDamage(damage, e);
                 }
             }
         }

@@ -82,9 +82,7 @@ namespace PrireBex.Diagnostics.Console.Commands
                         if (HandleMethodString(lastObject, memberVars[i])) return;
                         else
                         {
-                            // string[] converts to object[], so memberVars becomes the whole
-                            // argument array and {0} prints only the first segment.
-                            PrireBex.Console.WriteLine("Could not handle instructions: {0}", memberVars);
+                            PrireBex.Console.WriteLine("Could not handle instructions: {0}", memberVars[i]);
                             return;
                         }
                     }
@@ -97,7 +95,7 @@ namespace PrireBex.Diagnostics.Console.Commands
                         var tempField = lastObject.GetType().GetField(memberVars[i]);
                         if (tempField == null)
                         {
-                            PrireBex.Console.WriteLine("Could not find reference to: {0}", memberVars);
+                            PrireBex.Console.WriteLine("Could not find reference to: {0}", memberVars[i]);
                             return;
                         }
                         // If the value is null, the next segment's GetType or the call to Reflect

@@ -30,8 +30,9 @@ namespace PrireBex.Effects.Post.Blur
 
         /// <summary>
         /// Does nothing while Enabled is false; otherwise resolves the screen into
-        /// buffer.CurrentScreenTexture and draws it at the origin with drawTransform, inside the
-        /// first pass of the shader's current technique.
+        /// buffer.CurrentScreenTexture and draws the current viewport's part of it back in place,
+        /// inside the first pass of the shader's current technique. The resolved screen is already
+        /// in screen space, so drawTransform is not applied to it.
         /// </summary>
         public void Process(PostProcessBuffer buffer, Matrix drawTransform)
         {
@@ -40,12 +41,12 @@ namespace PrireBex.Effects.Post.Blur
 
             buffer.ResolveScreenTexture(true);
 
-            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, drawTransform);
+            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
             BlurShader.Begin();
             BlurShader.CurrentTechnique.Passes[0].Begin();
             
-            ParentModule.SpriteBatch.Draw((Texture2D)buffer.CurrentScreenTexture, Vector2.Zero, Color.White);
+            ParentModule.SpriteBatch.Draw((Texture2D)buffer.CurrentScreenTexture, Vector2.Zero, ParentModule.ParentGame.GraphicsDevice.Viewport.Bounds, Color.White);
             
             BlurShader.CurrentTechnique.Passes[0].End();
             BlurShader.End();

@@ -63,7 +63,8 @@ namespace PrireBex.Game.Entities.Management
             {
                 if (!RecycledEntities.ContainsKey(e.Type))
                     RecycledEntities.Add(e.Type, new Queue<Entity>());
-                e.DeImplement();
+                // A fired trigger, or an entity requested without implementing, is not implemented.
+                if (e.IsImplemented) e.DeImplement();
                 RecycleList.Add(e);
             }
         }

@@ -188,6 +188,15 @@ namespace PrireBex.Game.Entities.Objects
         }
 
         /// <summary>
+        /// Readies a recycled trigger to be invoked again
+        /// </summary>
+        public override void ReCondition(Player p)
+        {
+            base.ReCondition(p);
+            Invoked = false;
+        }
+
+        /// <summary>
         /// Draws the entity if it's currently implemented and not yet invoked
         /// </summary>
         public override void Draw()

@@ -275,7 +275,6 @@ namespace RabidGophers.Game.Interface.Menu
               else
               {
                 // forward input comparisons to inputmanager
-                System.Console.WriteLine("DBG " + i + " A=" + p.Input.ButtonA.IsPressed + " S=" + p.Input.ButtonStart.IsPressed + " " + GamePad.GetState(i));
                 if (p.Input.ButtonA.IsPressed || p.Input.ButtonStart.IsPressed)
                 {
                   // get the gamer information
