@@ -19,8 +19,8 @@ namespace PrireBex.Tests.BoatControlGame
     {
         /// <summary>
         /// Starts BoatGame's module, saving into the given folder (a new one if none), with no best scores
-        /// loaded, and runs it until the signed-in profile's player exists. A disposed module stops the
-        /// storage worker and the score thread for the process, so they are let run again.
+        /// loaded, and runs it until the signed-in profile's player exists. A disposed module ends
+        /// GlobalStorageManager.IsRunning, which the next module's score thread loops on, so it is set again.
         /// </summary>
         public static TestGame Start(string saveDir = null)
         {
@@ -28,8 +28,6 @@ namespace PrireBex.Tests.BoatControlGame
             BestScoresManager.BestScores = null;
             typeof(BestScoresManager).GetProperty("IsLoaded").SetValue(null, false);
             GlobalStorageManager.IsRunning = true;
-            GlobalStorageManager.IsContainerOutstanding = false;
-            typeof(GlobalStorageManager).GetField("AsyncStorageThread", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GameModule.SetMasterPlayer(null);
             var game = new TestGame(g => new BoatModule(g));
             Until(game, () => game.ActiveModule != null && GameModule.MasterPlayer != null);
