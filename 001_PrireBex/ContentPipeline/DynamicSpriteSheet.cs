@@ -41,7 +41,9 @@ namespace PrireBex.ContentPipeline
         {
             string image = Path.Combine(Path.GetDirectoryName(context.SourceIdentity.SourceFilename), input.Texture);
             input.TextureContent = context.BuildAndLoadAsset<TextureContent, TextureContent>(
-                new ExternalReference<TextureContent>(image), new TextureImporter(), new TextureProcessor());
+                new ExternalReference<TextureContent>(image), new TextureImporter(),
+                // Plain alpha, as the XNA 3.1 blend modes the engine draws with expect.
+                new TextureProcessor { PremultiplyAlpha = false });
             return input;
         }
     }

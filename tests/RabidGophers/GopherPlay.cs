@@ -59,7 +59,7 @@ namespace PrireBex.Tests.RabidGophers
             Field(owner.GetType(), name).SetValue(owner, value);
         }
 
-        private static void SetStatic(Type type, string name, object value)
+        public static void SetStatic(Type type, string name, object value)
         {
             Field(type, name).SetValue(null, value);
         }
