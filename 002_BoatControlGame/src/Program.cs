@@ -10,8 +10,6 @@ using PrireBex.Game;
 using PrireBex.Drawing;
 using PrireBex.Extensions;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("BoatControlGame.Tests")]
-
 namespace BoatControl.Game
 {
     /// <summary>

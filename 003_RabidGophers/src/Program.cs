@@ -1,5 +1,3 @@
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RabidGophers.Tests")]
-
 namespace RabidGophers
 {
     static class Program
