@@ -10,15 +10,30 @@ namespace PrireBex
         Temporary,
 
         // Pool names the games use, each mapped to the engine pool of the same purpose.
-        Global = Shared, GLOBAL = Shared, Universal = Shared, Persistent = Shared, Interface = Shared,
-        INTERFACE = Shared, Fonts = Shared, FONTS = Shared, CURVES = Shared, Engine = Shared,
-        NoObject = Shared, RabidGophers = Shared, RabidGophers2 = Shared,
-        ROOT = Menu, PLAYER_1 = Menu, Textures = Menu,
-        Scene = Level, Collision = Level,
+        Global = Shared,
+        GLOBAL = Shared,
+        Universal = Shared,
+        Persistent = Shared,
+        Interface = Shared,
+        INTERFACE = Shared,
+        Fonts = Shared,
+        FONTS = Shared,
+        CURVES = Shared,
+        Engine = Shared,
+        NoObject = Shared,
+        RabidGophers = Shared,
+        RabidGophers2 = Shared,
+        ROOT = Menu,
+        PLAYER_1 = Menu,
+        Textures = Menu,
+        Scene = Level,
+        Collision = Level,
         GameContent = Game,
         SOUND_EFFECTS = Audio,
         // Unloaded after every round (RabidGophersModule.ClearGameResources).
-        GameInstance = Temporary, InternalSave = Temporary, LOCAL = Temporary
+        GameInstance = Temporary,
+        InternalSave = Temporary,
+        LOCAL = Temporary
     }
 
     public enum MessageBoxResponse

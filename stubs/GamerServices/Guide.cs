@@ -12,10 +12,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public enum MessageBoxIcon
     {
-        None,
         Error,
         Warning,
-        Alert,
     }
 
     public static class Guide

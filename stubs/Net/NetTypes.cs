@@ -14,7 +14,6 @@ namespace Microsoft.Xna.Framework.Net
         Local,
         SystemLink,
         PlayerMatch,
-        Ranked,
     }
 
     public enum NetworkSessionState
@@ -26,10 +25,7 @@ namespace Microsoft.Xna.Framework.Net
 
     public enum NetworkSessionEndReason
     {
-        ClientSignedOut,
         HostEndedSession,
-        RemovedByHost,
-        Disconnected,
     }
 
     /// <summary>
@@ -38,7 +34,6 @@ namespace Microsoft.Xna.Framework.Net
     [Flags]
     public enum SendDataOptions
     {
-        None = 0,
         Reliable = 1,
         InOrder = 2,
         ReliableInOrder = Reliable | InOrder,

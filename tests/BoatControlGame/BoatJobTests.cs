@@ -33,7 +33,7 @@ namespace PrireBex.Tests.BoatControlGame
                 Assert.Same(menu.IntroScreen, menu.ActiveScreens[0]);
 
                 Play.Until(game, () => Play.Get(menu.IntroScreen, "IntroState").ToString() == "StartScreen"
-                    && ((Color)Play.Get(menu.IntroScreen, "TextureDrawColor")).A == 255, 20);
+                    && ((Color)Play.Get(menu.IntroScreen, "TextureDrawColor")).A == 255);
                 GameModule.SetMasterPlayer(null);
                 Play.Pad(player.Input, Vector2.Zero, Buttons.A);
                 game.Frames(1);

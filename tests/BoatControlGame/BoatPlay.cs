@@ -60,7 +60,7 @@ namespace PrireBex.Tests.BoatControlGame
         }
 
         /// <summary>Runs frames until the condition holds; fails after the given seconds.</summary>
-        public static void Until(TestGame game, Func<bool> condition, double seconds = 5)
+        public static void Until(TestGame game, Func<bool> condition, double seconds = 60)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())

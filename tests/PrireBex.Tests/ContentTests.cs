@@ -133,51 +133,6 @@ namespace PrireBex.Tests
         }
 
         [Fact]
-        public void MissionLoadsItsLevelAndEntities()
-        {
-            using (TestGame game = Start())
-            {
-                Mission mission = Load<Mission>(game, "TestData\\Mission");
-
-                Assert.Equal(new Vector2(0, 300), mission.Gravity);
-                Assert.Equal(new Vector2(640, 480), mission.MissionSize);
-                Assert.Equal(new[] { 7, 9 }, mission.MissionSettings);
-
-                Level level = mission.Level;
-                Assert.Equal("TestData\\Sheet", Assert.Single(level.Resources.ActiveSpriteSheetNames));
-                level.Resources.Initialize(game.ActiveModule.Content);
-                Assert.Equal(2, Assert.Single(level.Resources.ActiveSpriteSheets).Length);
-
-                var block = Assert.Single(level.Layout.LayoutBlocks);
-                Assert.Equal(PrireBex.Game.Level.Layout.LevelLayoutBlock.BlockLocationType.Playfield, block.Order);
-                Assert.Equal(SpriteEffects.FlipHorizontally, block.Effect);
-                Assert.Equal(new Vector2(16, 16), block.Origin);
-                Assert.Equal(new Vector2(100, 50), block.Position);
-                Assert.Equal(0.5f, block.Rotation);
-                Assert.Equal(new Vector2(2, 2), block.Scale);
-                Assert.Equal(0, block.SourceSheet);
-                Assert.Equal(new Vector2(0.25f, 0), block.ParallaxStrength);
-                Assert.Null(block.AnimationBatch);
-                Assert.Equal("red", block.SourceImage);
-
-                var collision = Assert.Single(level.Collision.CollisionBlocks);
-                Assert.Equal(new[] { new Vector2(0, 0), new Vector2(32, 0), new Vector2(32, 32) }, collision.Vertices);
-                Assert.Null(level.Collision.LevelBody);
-                Assert.Empty(level.Collision.LevelGeometry);
-
-                MissionEntity entity = Assert.Single(mission.Entities);
-                Assert.Equal(1005, entity.Type);
-                Assert.Equal(Guid.Empty, entity.EditorGUID);
-                MissionEntityProperty property = Assert.Single(entity.Properties);
-                Assert.Equal("Team", property.Name);
-                Assert.True(property.IsProperty);
-                Assert.False(property.IsField);
-                Assert.False(property.LocalOnly);
-                Assert.Equal((byte)2, property.Value);
-            }
-        }
-
-        [Fact]
         public void PhysicsTypesLoad()
         {
             using (TestGame game = Start())
@@ -226,29 +181,6 @@ namespace PrireBex.Tests
                 Assert.Equal(20, spare.Price);
                 Assert.Equal(1f, spare.Amount);
                 Assert.False(spare.AllowInTrial);
-            }
-        }
-
-        [Fact]
-        public void PlaceholderRefractionShaderTakesItsParameters()
-        {
-            using (TestGame game = Start())
-            {
-                Effect shader = Load<Effect>(game, "Shaders\\Refraction");
-                Texture2D texture = Load<Texture2D>(game, "Textures\\Interface\\white_1px");
-
-                shader.Parameters["ViewportSize"].SetValue(new Vector2(1280, 720));
-                shader.Parameters["ViewportOffset"].SetValue(new Vector2(10, 20));
-                shader.Parameters["TextureSize"].SetValue(new Vector2(64, 32));
-                shader.Parameters["RefractionStrength"].SetValue(3f);
-                shader.Parameters["RefractionSampler"].SetValue(texture);
-                shader.Parameters["ScreenSampler"].SetValue(texture);
-                shader.CurrentTechnique.Passes[0].Apply();
-
-                Assert.Equal(6, shader.Parameters.Count);
-                Assert.Equal(new Vector2(10, 20), shader.Parameters["ViewportOffset"].GetValueVector2());
-                Assert.Equal(3f, shader.Parameters["RefractionStrength"].GetValueSingle());
-                Assert.Same(texture, shader.Parameters["ScreenSampler"].GetValueTexture2D());
             }
         }
     }

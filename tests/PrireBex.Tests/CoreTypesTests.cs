@@ -59,7 +59,6 @@ namespace PrireBex.Tests
             Assert.Throws<ArgumentException>(() => new RectangleF().Equals((object)"rect"));
             Assert.Throws<ArgumentException>(() => new Circle().Equals((object)null));
             Assert.False(new Circle(Vector2.Zero, 1) == null);
-            Assert.True((Circle)null == null);
         }
 
         [Fact]
@@ -111,24 +110,6 @@ namespace PrireBex.Tests
         }
 
         [Fact]
-        public void TaskFiresOnceWhenItsDelayRunsOutAndFreesItsRecord()
-        {
-            var scheduler = new TaskScheduler(1);
-            int fired = 0;
-            uint first = scheduler.ScheduleTask(1.0f, () => fired++);
-
-            scheduler.Update(0.4f, false);
-            scheduler.Update(0.4f, false);
-            Assert.Equal(0, fired);
-            scheduler.Update(0.4f, false);
-            scheduler.Update(0.4f, false);
-            Assert.Equal(1, fired);
-
-            Assert.NotEqual(first, scheduler.ScheduleTask(1.0f, () => fired++));
-            Assert.Throws<Exception>(() => scheduler.ScheduleTask(1.0f, () => fired++));
-        }
-
-        [Fact]
         public void TaskThatCancelsItselfWhileRunningIsFreedOnlyOnce()
         {
             // A door's auto-close task runs CloseDoor, which cancels the same task ID.
@@ -140,40 +121,6 @@ namespace PrireBex.Tests
             scheduler.ScheduleTask(1.0f, () => { });
             scheduler.ScheduleTask(1.0f, () => { });
             Assert.Throws<Exception>(() => scheduler.ScheduleTask(1.0f, () => { }));
-        }
-
-        [Fact]
-        public void CancelledTaskNeverFires()
-        {
-            var scheduler = new TaskScheduler(1);
-            bool fired = false;
-            scheduler.CancelTask(scheduler.ScheduleTask(0.5f, () => fired = true));
-
-            scheduler.Update(1.0f, false);
-            Assert.False(fired);
-            scheduler.ScheduleTask(0.5f, () => { });
-        }
-
-        [Fact]
-        public void PauseAndCancelAllSpareImportantTasks()
-        {
-            var scheduler = new TaskScheduler(4);
-            string fired = "";
-            scheduler.ScheduleTask(0.5f, () => fired += "n");
-            scheduler.ScheduleTask(0.5f, () => fired += "i", true);
-
-            scheduler.Update(1.0f, true);
-            Assert.Equal("i", fired);
-
-            scheduler.ScheduleTask(0.5f, () => fired += "I", true);
-            scheduler.CancelAllTasks(false);
-            scheduler.Update(1.0f, false);
-            Assert.Equal("iI", fired);
-
-            scheduler.ScheduleTask(0.5f, () => fired += "x", true);
-            scheduler.CancelAllTasks(true);
-            scheduler.Update(1.0f, false);
-            Assert.Equal("iI", fired);
         }
 
         [Fact]

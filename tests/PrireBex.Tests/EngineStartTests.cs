@@ -1,3 +1,5 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using PrireBex.Game;
 using Xunit;
 
@@ -10,9 +12,10 @@ namespace PrireBex.Tests
         {
             using (var game = new TestGame(g => new TestModule(g)))
             {
-                game.Frames(3);
-                Assert.NotNull(game.ActiveModule);
-                Assert.True(game.TotalElapsedGameTime >= 0);
+                game.Frames(4);
+                Player p = game.ActiveModule.Players.GetPlayer(PlayerIndex.One);
+                Assert.Same(SignedInGamer.SignedInGamers[PlayerIndex.One], p.LocalGamer);
+                Assert.True(p.IsLocal);
             }
         }
     }

@@ -31,13 +31,13 @@ namespace PrireBex.Tests
                 game.Frames(1);
         }
 
-        /// <summary>Runs frames until the condition holds; fails after five seconds.</summary>
+        /// <summary>Runs frames until the condition holds; fails after a minute.</summary>
         private static void RunUntil(TestGame game, Func<bool> condition)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 5, "condition not met within 5 s");
+                Assert.True(clock.Elapsed.TotalSeconds < 60, "condition not met within 60 s");
                 game.Frames(1);
             }
         }

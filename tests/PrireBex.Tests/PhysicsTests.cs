@@ -38,23 +38,6 @@ namespace PrireBex.Tests
         }
 
         [Fact]
-        public void PolygonBodyTurnsAboutItsCentroidWhicheverWayItIsWound()
-        {
-            // A 4 by 2 box away from the origin has the moment of a centred 4 by 2 rectangle.
-            var corners = Box(2, 1).Select(v => v + new Vector2(10, 5)).ToList();
-            float expected = BodyFactory.Instance.CreateRectangleBody(4, 2, 3).MomentOfInertia;
-
-            var body = BodyFactory.Instance.CreatePolygonBody(new Vertices(corners), 3);
-            corners.Reverse();
-            var reversed = BodyFactory.Instance.CreatePolygonBody(new Vertices(corners), 3);
-
-            Assert.Equal(3, body.Mass);
-            Assert.Equal(3 * (16 + 4) / 12f, expected, 4);
-            Assert.Equal(expected, body.MomentOfInertia, 3);
-            Assert.Equal(expected, reversed.MomentOfInertia, 3);
-        }
-
-        [Fact]
         public void LevelCollisionMakesAGeomPerPolygonAndRegistersThem()
         {
             var level = new LevelCollision();

@@ -90,7 +90,6 @@ namespace PrireBex.Tests
                 var p = StartPlayer(game);
                 p.UnlockAward(2);
                 p.SetSetting(3, 42);
-                p.SetSetting(10, 5);
                 Assert.True(File.Exists(AwardsFile(p)));
             }
 

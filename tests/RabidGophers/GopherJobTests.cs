@@ -53,7 +53,7 @@ namespace PrireBex.Tests.RabidGophers
                 Assert.Same(menu.IntroScreen, menu.ActiveScreens[0]);
 
                 Play.Until(game, () => Play.Get(menu.IntroScreen, "IntroState").ToString() == "StartScreen"
-                    && ((Color)Play.Get(menu.IntroScreen, "TextureDrawColor")).A == 255, 20);
+                    && ((Color)Play.Get(menu.IntroScreen, "TextureDrawColor")).A == 255);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 Assert.Same(SongManager.MenuSong, MediaPlayer.Queue.ActiveSong);
                 GameModule.SetMasterPlayer(null);

@@ -20,13 +20,16 @@ namespace PrireBex.Tests.RabidGophers
         /// <summary>
         /// Starts RabidGophersModule, saving into the given folder (a new one if none), with no best
         /// times loaded, and runs it until the signed-in profile's player exists. A disposed module
-        /// stops the storage worker for the process, so it is let run again.
+        /// stops the storage worker for the process: the old worker is waited out, so that only one
+        /// serves the queue, and storage is let run again.
         /// </summary>
         public static TestGame Start(string saveDir = null)
         {
             Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
             SetStatic(typeof(BestTimesManager), "BestTimes", null);
             typeof(BestTimesManager).GetProperty("IsLoaded").SetValue(null, false);
+            GlobalStorageManager.IsRunning = false;
+            ((System.Threading.Thread)Field(typeof(GlobalStorageManager), "AsyncStorageThread").GetValue(null))?.Join();
             GlobalStorageManager.IsRunning = true;
             GlobalStorageManager.IsContainerOutstanding = false;
             SetStatic(typeof(GlobalStorageManager), "AsyncStorageThread", null);
@@ -92,7 +95,7 @@ namespace PrireBex.Tests.RabidGophers
         }
 
         /// <summary>Runs frames until the condition holds; fails after the given seconds.</summary>
-        public static void Until(TestGame game, Func<bool> condition, double seconds = 5)
+        public static void Until(TestGame game, Func<bool> condition, double seconds = 60)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())

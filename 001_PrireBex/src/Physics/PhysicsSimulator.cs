@@ -2,6 +2,7 @@
  * Holds the bodies and geometries of a game module's physics world. Removal is deferred: Remove
  * marks a geometry removed at once and puts the item on a remove list, and the remove lists are
  * emptied out of BodyList and GeomList before anything is added and whenever those lists are read.
+ * Nothing in the code steps the simulator: it only keeps its bodies and geometry.
  */
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ namespace PrireBex.Physics
         public bool Enabled = true;
 
         /// <summary>
-        /// Turns on the timing figures below (milliseconds spent in each phase of the last step).
+        /// Turns on the timing figures below. Nothing steps this simulator, so they stay 0.
         /// </summary>
         public bool EnableDiagnostics;
         public float broadPhaseCollisionTime;

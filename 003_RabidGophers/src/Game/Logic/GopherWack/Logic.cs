@@ -90,7 +90,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 		#endregion
 
 		#region Misc
-		public bool IsActive { get; protected set; }
+		public new bool IsActive { get; protected set; }
 
 		private bool IsJumping = false;
 		private bool IsGunJammed = false;
