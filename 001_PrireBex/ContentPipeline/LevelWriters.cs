@@ -38,6 +38,24 @@ namespace PrireBex.ContentPipeline
         }
     }
 
+    /// <summary>
+    /// Reads a mission entity's EditorGUID from its element's text, which the XML reader cannot
+    /// fill by reflection.
+    /// </summary>
+    [ContentTypeSerializer]
+    public class GuidSerializer : ContentTypeSerializer<System.Guid>
+    {
+        protected override System.Guid Deserialize(IntermediateReader input, ContentSerializerAttribute format, System.Guid existingInstance)
+        {
+            return new System.Guid(input.Xml.ReadString());
+        }
+
+        protected override void Serialize(IntermediateWriter output, System.Guid value, ContentSerializerAttribute format)
+        {
+            output.Xml.WriteString(value.ToString());
+        }
+    }
+
     [ContentTypeWriter]
     public class MissionEntityPropertyWriter : EngineWriter<MissionEntityProperty, MissionEntityPropertyReader>
     {

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using PrireBex.Animation;
 using PrireBex.Drawing.Sprites;
 using PrireBex.Effects;
 using PrireBex.Effects.Debris;
@@ -11,6 +13,7 @@ using PrireBex.Game.Entities;
 using PrireBex.Game.Entities.Management;
 using PrireBex.Game.Entities.Objects;
 using PrireBex.Game.Entities.Objects.Emitters;
+using PrireBex.Game.Level;
 using PrireBex.Game.Spawn;
 using PrireBex.Physics.Collisions;
 using PrireBex.Physics.Factories;
@@ -168,34 +171,56 @@ namespace PrireBex.Tests
             return new ContactList(1) { new Contact { Position = position, Normal = -Vector2.UnitY } };
         }
 
+        /// <summary>
+        /// Opens the door as a touch does, with the next level's batch that turns it, and runs the opening out.
+        /// </summary>
+        private static void OpenDoor(EntityModule m, Door door)
+        {
+            var batch = new AnimationBatch();
+            batch.Instructions.Add(new AnimationBatchInstruction { PropertyName = "SimulationRotation", Duration = 0.5f, StartValue = 0f, EndValue = 1f });
+            door.AnimationBatch = batch;
+            door.OpenDoor();
+            m.Update(1f);
+            Assert.Equal(1f, door.SimulationRotation);
+        }
+
         [Fact]
         public void MissionPlacedEntitiesAreCreatedRemovedAndRecycled()
         {
             Run((game, m) =>
             {
-                var placed = new List<Entity>();
-                foreach (string type in MissionTypes)
-                    placed.Add(m.Place<Entity>(type, 100 * placed.Count, 200));
-                ((RigidDecoration)placed[0]).CollisionVertices = EntityModule.Box(16);
+                // TestData\Mission places one entity of each type, the rigid ones with a collision box.
+                Mission mission = m.Content.Load<Mission>(ResourcePool.Level, "TestData\\Mission");
+                mission.Load(m);
                 game.Frames(2);
 
+                var placed = new List<Entity>(m.EntityManager.ActiveEntities);
+                Assert.Equal(MissionTypes.Select(t => EntityTypeLibrary.GetType(t)), placed.Select(e => e.Type));
                 Assert.IsType<Door>(placed[3]);
                 Assert.IsType<PlayerSpawnPoint>(placed[4]);
                 Assert.IsType<SoundEmitter>(placed[7]);
-                Assert.Equal(placed, m.EntityManager.ActiveEntities);
-                Assert.Contains(placed[0].CollisionGeometry, m.PhysicsSimulator.GeomList);
-                Assert.Equal(new Vector2(0, 200), placed[0].Position);
+                var rigid = placed.OfType<RigidDecoration>().ToList();
+                var firstGeometry = rigid.Select(e => e.CollisionGeometry).ToList();
+                Assert.Equal(5, rigid.Count);
+                Assert.All(firstGeometry, g => Assert.Contains(g, m.PhysicsSimulator.GeomList));
+                OpenDoor(m, (Door)placed[3]);
 
                 m.EntityManager.RemoveAllEntities(false);
                 game.Frames(1);
                 Assert.Empty(m.EntityManager.ActiveEntities);
-                Assert.DoesNotContain(placed[0].CollisionGeometry, m.PhysicsSimulator.GeomList);
+                Assert.All(firstGeometry, g => Assert.DoesNotContain(g, m.PhysicsSimulator.GeomList));
 
-                // Each type hands back its removed instance, implemented and registered again.
-                foreach (Entity e in placed)
-                    Assert.Same(e, m.EntityFactory.Request(e.Type, null, 0, true, true));
+                // Loaded again, each type hands back its removed instance, placed with the mission's
+                // vertices in new geometry, and the recycled door opens.
+                mission.Load(m);
                 Assert.Equal(placed, m.EntityManager.ActiveEntities);
-                Assert.Contains(placed[0].CollisionGeometry, m.PhysicsSimulator.GeomList);
+                foreach (RigidDecoration e in rigid)
+                {
+                    Assert.Same(mission.Entities[placed.IndexOf(e)].Properties[0].Value, e.CollisionVertices);
+                    Assert.Contains(e.CollisionGeometry, m.PhysicsSimulator.GeomList);
+                    Assert.DoesNotContain(e.CollisionGeometry, firstGeometry);
+                }
+                OpenDoor(m, (Door)placed[3]);
                 Assert.Throws<Exception>(() => m.EntityFactory.Request(999, null, 0, true, true));
             });
         }

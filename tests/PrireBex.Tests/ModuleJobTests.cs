@@ -426,8 +426,10 @@ namespace PrireBex.Tests
                     Assert.Equal(new[] { 7, 9 }, mission.MissionSettings);
                     Assert.Single(mission.Level.Resources.ActiveSpriteSheets);
                     Assert.Equal(new Rectangle(0, 0, 2, 2), mission.Level.Layout.LayoutBlocks[0].SourceRectangle);
-                    var spawn = Assert.IsType<PlayerSpawnPoint>(Assert.Single(module.EntityManager.ActiveEntities));
+                    var spawn = Assert.Single(module.EntityManager.ActiveEntities.OfType<PlayerSpawnPoint>());
                     Assert.Equal((byte)2, spawn.Team);
+                    Assert.Equal(new Guid("8f3c2a1e-5b7d-4c9a-9e2f-6a1b3c4d5e6f"), spawn.EditorGUID);
+                    Assert.Same(spawn, module.EntityManager.GetEntity(spawn.EditorGUID));
                 }
             }
         }

@@ -96,13 +96,15 @@ namespace PrireBex.Tests
                 Assert.True(geom.isRemoved);
                 game.ActiveModule.EntityFactory.FinalizeRecycle();
 
+                // Requested again, it leaves its old geometry out and takes the next vertices.
                 Assert.Same(decoration, RequestDecoration(game));
-                Assert.False(geom.isRemoved);
-                Assert.Equal(1, simulator.GeomList.Count(g => g == geom));
+                decoration.CollisionVertices = Box(5, 5);
+                Assert.DoesNotContain(geom, simulator.GeomList);
+                Assert.Equal(1, simulator.GeomList.Count(g => g == decoration.CollisionGeometry));
                 Assert.Equal(1, simulator.BodyList.Count(b => b == decoration.CollisionBody));
 
                 decoration.Remove();
-                Assert.DoesNotContain(geom, simulator.GeomList);
+                Assert.DoesNotContain(decoration.CollisionGeometry, simulator.GeomList);
             }
         }
 

@@ -151,6 +151,16 @@ namespace PrireBex.Game.Entities.Objects
             }
         }
 
+        /// <summary>
+        /// Readies a recycled door to open again, closed and with no close pending.
+        /// </summary>
+        public override void ReCondition(Player p)
+        {
+            base.ReCondition(p);
+            CurrentDoorState = DoorState.Closed;
+            AutoCloseTaskID = 0;
+        }
+
         public override void Remove()
         {
             // Cancels the pending close so the scheduler does not call CloseDoor on a removed

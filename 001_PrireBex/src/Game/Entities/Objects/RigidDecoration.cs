@@ -334,6 +334,21 @@ namespace PrireBex.Game.Entities.Objects
         }
 
         /// <summary>
+        /// Readies a recycled decoration to take the next mission's collision vertices
+        /// </summary>
+        public override void ReCondition(Player p)
+        {
+            if (m_collision_vertices != null)
+            {
+                m_collision_vertices = null;
+                CollisionBody = null;
+                CollisionGeometry = null;
+                InitializePhysicsAndCollision();
+            }
+            base.ReCondition(p);
+        }
+
+        /// <summary>
         /// Draws the Entity.
         /// </summary>
         public override void Draw()
