@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using BoatControl.Game;
 using BoatControl.Game.Logic;
 using BoatControl.Game.Menu;
@@ -20,10 +21,19 @@ namespace PrireBex.Tests.BoatControlGame
         /// <summary>
         /// Starts BoatGame's module, saving into the given folder (a new one if none), with no best scores
         /// loaded, and runs it until the signed-in profile's player exists. A disposed module ends
-        /// GlobalStorageManager.IsRunning, which the next module's score thread loops on, so it is set again.
+        /// GlobalStorageManager.IsRunning, which the score thread and the storage worker loop on: the last
+        /// module's are waited out, and what they left queued or claimed is dropped, so that none saves
+        /// into the next test, and it is set again.
         /// </summary>
         public static TestGame Start(string saveDir = null)
         {
+            GlobalStorageManager.IsRunning = false;
+            if (Last != null) ((Thread)Get(Last, "ScoreShareThread")).Join();
+            ((Thread)Static("AsyncStorageThread"))?.Join();
+            object queue = Static("PendingStorageRequests");
+            queue.GetType().GetMethod("Clear").Invoke(queue, null);
+            GlobalStorageManager.IsContainerOutstanding = false;
+            GlobalStorageManager.IsContainerAsync = false;
             Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
             BestScoresManager.BestScores = null;
             typeof(BestScoresManager).GetProperty("IsLoaded").SetValue(null, false);
@@ -31,7 +41,15 @@ namespace PrireBex.Tests.BoatControlGame
             GameModule.SetMasterPlayer(null);
             var game = new TestGame(g => new BoatModule(g));
             Until(game, () => game.ActiveModule != null && GameModule.MasterPlayer != null);
+            Last = Module(game);
             return game;
+        }
+
+        private static BoatModule Last;
+
+        private static object Static(string name)
+        {
+            return typeof(GlobalStorageManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         }
 
         public static string NewSaveDir()

@@ -21,15 +21,18 @@ namespace PrireBex.Tests.RabidGophers
         /// Starts RabidGophersModule, saving into the given folder (a new one if none), with no best
         /// times loaded, and runs it until the signed-in profile's player exists. A disposed module
         /// stops the storage worker for the process: the old worker is waited out, so that only one
-        /// serves the queue, and storage is let run again.
+        /// serves the queue, what it left queued or claimed is dropped, and storage is let run again.
         /// </summary>
         public static TestGame Start(string saveDir = null)
         {
+            GlobalStorageManager.IsRunning = false;
+            ((System.Threading.Thread)Field(typeof(GlobalStorageManager), "AsyncStorageThread").GetValue(null))?.Join();
+            object queue = Field(typeof(GlobalStorageManager), "PendingStorageRequests").GetValue(null);
+            queue.GetType().GetMethod("Clear").Invoke(queue, null);
+            GlobalStorageManager.IsContainerAsync = false;
             Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
             SetStatic(typeof(BestTimesManager), "BestTimes", null);
             typeof(BestTimesManager).GetProperty("IsLoaded").SetValue(null, false);
-            GlobalStorageManager.IsRunning = false;
-            ((System.Threading.Thread)Field(typeof(GlobalStorageManager), "AsyncStorageThread").GetValue(null))?.Join();
             GlobalStorageManager.IsRunning = true;
             GlobalStorageManager.IsContainerOutstanding = false;
             SetStatic(typeof(GlobalStorageManager), "AsyncStorageThread", null);
