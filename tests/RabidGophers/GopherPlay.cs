@@ -29,13 +29,12 @@ namespace PrireBex.Tests.RabidGophers
             ((System.Threading.Thread)Field(typeof(GlobalStorageManager), "AsyncStorageThread").GetValue(null))?.Join();
             object queue = Field(typeof(GlobalStorageManager), "PendingStorageRequests").GetValue(null);
             queue.GetType().GetMethod("Clear").Invoke(queue, null);
+            GlobalStorageManager.IsContainerOutstanding = false;
             GlobalStorageManager.IsContainerAsync = false;
             Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
             SetStatic(typeof(BestTimesManager), "BestTimes", null);
             typeof(BestTimesManager).GetProperty("IsLoaded").SetValue(null, false);
             GlobalStorageManager.IsRunning = true;
-            GlobalStorageManager.IsContainerOutstanding = false;
-            SetStatic(typeof(GlobalStorageManager), "AsyncStorageThread", null);
             GameModule.SetMasterPlayer(null);
             var game = new TestGame(g => new RabidGophersModule(g));
             Until(game, () => game.ActiveModule != null && GameModule.MasterPlayer != null);
