@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PrireBex.Tests
 {
-    /// <summary>The caller's device: every use succeeds and is counted.</summary>
+    /// <summary>The caller's device: every use succeeds and is counted; the caller may lock it.</summary>
     public class JobDevice : Device
     {
         public int Uses;
@@ -24,6 +24,8 @@ namespace PrireBex.Tests
             MaxResourceLevel = 5;
             UseCooldown = 0.5f;
         }
+
+        public bool Locked { set { IsLocked = value; } }
 
         public override bool UseDevice(float elapsed, PlayerInput input)
         {
@@ -135,6 +137,12 @@ namespace PrireBex.Tests
                 Assert.Same(shield, inventory.GetDeviceList(DeviceUsageType.ButtonB).SelectedDevice);
                 Assert.Null(inventory.GetDeviceList(DeviceUsageType.ButtonX).SelectedDevice);
                 Assert.Null(inventory.Search(999));
+
+                // The B slot emptied and stocked again selects its new device.
+                DeviceList b = inventory.GetDeviceList(DeviceUsageType.ButtonB);
+                b.Remove(0);
+                Assert.Null(b.SelectedDevice);
+                Assert.Same(inventory.AddDevice(502), b.SelectedDevice);
             });
         }
 
@@ -163,6 +171,10 @@ namespace PrireBex.Tests
                 shield.Use(0.5f, null);
                 Assert.Equal(1, shield.Uses);
                 shield.Update(0.6f);
+                shield.Locked = true;
+                shield.Use(0.5f, null);
+                Assert.Equal(1, shield.Uses);
+                shield.Locked = false;
                 shield.Use(5f, null);
                 Assert.Equal(0f, shield.ResourceLevel);
 

@@ -281,6 +281,7 @@ namespace PrireBex.Tests
                 module.ArmorModifier = 1;
                 module.ApplyDamage(500, null);
                 module.ApplyDamage(5, null);
+                module.ApplyDamage(5, null, true);      // a network update for the destroyed crate
                 Assert.Equal(1, destroyed);
                 Assert.Equal(0, module.CurrentHitpoints);
                 Assert.DoesNotContain(crate.CollisionGeometry, m.PhysicsSimulator.GeomList);
@@ -289,6 +290,12 @@ namespace PrireBex.Tests
                 module.Repair(300, null);
                 Assert.Equal(100, module.CurrentHitpoints);
                 Assert.Contains(crate.CollisionGeometry, m.PhysicsSimulator.GeomList);
+
+                // A refresh repairs the crate and passes over a decoration placed without hitpoints.
+                m.Place<DestructableRigidDecoration>("DestructableRigidDecoration", 0, 0);
+                module.ApplyDamage(40, null);
+                m.EntityManager.RefreshAllEntities();
+                Assert.Equal(100, module.CurrentHitpoints);
             });
         }
 
@@ -305,6 +312,7 @@ namespace PrireBex.Tests
 
                 var shell = m.Place<JobShell>("JobShell", 0, 0);
                 shell.Launch(gun, new Vector2(5200, -50), new Vector2(0, 300));
+                shell.OnReachApex();
                 game.Frames(1);
                 Assert.Equal(live + 1, Projectile.LiveProjectiles);
                 Assert.Equal(new Vector2(5200, -50), shell.Position);
@@ -317,6 +325,7 @@ namespace PrireBex.Tests
                 Assert.Equal(live, Projectile.LiveProjectiles);
                 game.Frames(1);
                 Assert.Same(shell, m.Place<JobShell>("JobShell", 0, 0));
+                Assert.False(shell.HasReachedApex);
             });
         }
 

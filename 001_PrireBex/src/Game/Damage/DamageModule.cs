@@ -222,6 +222,7 @@ namespace PrireBex.Game.Damage
         public void ClearTemporaryDamage()
         {
             TemporaryDamage = 0;
+            if (!TrackDamage) return;
             for (int i = 0; i < TemporaryDamageData.Count; i++)
                 TemporaryDamageData[i].Damage = 0;
         }
@@ -306,9 +307,9 @@ namespace PrireBex.Game.Damage
             if (ArmorModifier != 1.0f && !networkDamageChange)
                 damage = (ushort)(damage * ArmorModifier);
 
-            if (damage == 0) return; //Void damaging things for 0 points
-
             damage = Math.Min(damage, CurrentHitpoints); //Make sure we don't go underneath 0 with this thing.
+
+            if (damage == 0) return; //Void damaging things for 0 points
 
             CurrentHitpoints -= damage; //Damage it
             LifePercentage = (float)CurrentHitpoints / (float)MaxHitpoints; //Full hitpoints = 1.0f life percentage

@@ -240,9 +240,10 @@ namespace PrireBex.Game.Entities
         {
             base.ReCondition(p);
             // A reused projectile must send its initial sync again, so the sent and received flags
-            // are reset and a full sync is forced.
+            // are reset and a full sync is forced; it also has yet to reach its apex.
             SentInitialSync = false;
             ReceivedNetworkSync = false;
+            HasReachedApex = false;
             ForceFullSync();
         }
         /// <summary>
@@ -251,7 +252,7 @@ namespace PrireBex.Game.Entities
         /// </summary>
         bool hr;
         /// <summary>
-        /// Set once by OnReachApex and never cleared within this type.
+        /// Set once by OnReachApex and cleared again when the projectile is reconditioned for reuse.
         /// </summary>
         public bool HasReachedApex { get => hr; protected set => hr = value; }
 

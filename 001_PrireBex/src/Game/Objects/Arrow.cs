@@ -29,7 +29,7 @@ namespace PrireBex.Game.Objects
 
         public void UpdateArrow(Vector2 src, Vector2 end)
         {
-            Vector2 d = Vector2.Normalize(end - src);
+            Vector2 d = end - src;
             UpdateArrow(src, end, (float)Math.Atan2(d.Y, d.X) + 1.57f);
         }
 

@@ -162,7 +162,8 @@ namespace PrireBex.Game.Entities.Objects
         }
         public override void Refresh()
         {
-            DamageModule.Repair(); // Repair entirely. This will reset what textures we need as well.
+            if (IsDestroyable)
+                DamageModule.Repair(); // Repair entirely. This will reset what textures we need as well.
         }
 
     }

@@ -108,7 +108,8 @@ namespace PrireBex.Game.Entities.Objects
             //DeAllocate collision vertices
             if (m_collision_vertices != null)
             {
-                m_collision_vertices.Clear();
+                if (m_collision_vertices != vertices)
+                    m_collision_vertices.Clear();
                 m_collision_vertices = null;
             }
 

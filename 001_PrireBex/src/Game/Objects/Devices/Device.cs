@@ -291,9 +291,9 @@ namespace PrireBex.Game.Objects.Devices
 		/// <param name="input">Player input data.</param>
 		public virtual void Use(float elapsed, PlayerInput input)
 		{
-			// Nothing happens while any cooldown remains, and the cooldown is checked before
-			// resources, so a blocked attempt costs nothing.
-			if(CurrentCooldown <= 0)
+			// Nothing happens while the device is locked or any cooldown remains, and both are
+			// checked before resources, so a blocked attempt costs nothing.
+			if(CurrentCooldown <= 0 && !IsLocked)
 			{
 				if(ResourceLevel > 0 || ResourceType == DeviceResourceType.None)
 				{

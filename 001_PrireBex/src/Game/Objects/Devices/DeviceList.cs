@@ -74,7 +74,7 @@ namespace PrireBex.Game.Objects.Devices
 		{
 			Devices.RemoveAt(index);
 
-			if (SelectedIndex >= Devices.Count)
+			if (SelectedIndex >= Devices.Count && Devices.Count > 0)
 				SelectedIndex = (byte)(Devices.Count - 1); //Make sure if we remove a device at the end of the list that we are still able to select a device.
 		}
 
