@@ -72,11 +72,10 @@ namespace PrireBex
         /// </param>
         public override bool Equals(object obj)
         {
-            // Any non-Circle argument, including null, throws ArgumentException instead of
-            // returning false.
+            // Any non-Circle argument, including null, is unequal.
             if (!(obj is Circle))
             {
-                throw new ArgumentException("The object being compared must be of type 'Circle'");
+                return false;
             }
             return Equals((Circle)obj);
         }
@@ -104,8 +103,8 @@ namespace PrireBex
         /// </summary>
         public override int GetHashCode()
         {
-            // The hash comes from object identity, not from Center and Radius.
-            return base.GetHashCode();
+            // The hash comes from Center and Radius, as equality does.
+            return HashCode.Combine(Center, Radius);
         }
         #endregion
         #endregion

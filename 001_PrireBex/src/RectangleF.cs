@@ -412,10 +412,10 @@ namespace PrireBex
 
         public override bool Equals(object obj)
         {
-            // Any argument that is not a RectangleF, null included, raises ArgumentException.
+            // Any argument that is not a RectangleF, null included, is unequal.
             if (!(obj is RectangleF))
             {
-                throw new ArgumentException("The object being compared must be of type 'RectangleF'");
+                return false;
             }
 
             return Equals((RectangleF)obj);
@@ -423,7 +423,7 @@ namespace PrireBex
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(X, Y, Width, Height);
         }
 
         #endregion

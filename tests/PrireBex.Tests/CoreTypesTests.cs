@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using PrireBex.Animation;
 using PrireBex.Game;
@@ -54,11 +55,16 @@ namespace PrireBex.Tests
         }
 
         [Fact]
-        public void RectangleFAndCircleRefuseToCompareWithOtherTypes()
+        public void RectangleFAndCircleAreEqualByValueAsKeysAndUnequalToOtherTypes()
         {
-            Assert.Throws<ArgumentException>(() => new RectangleF().Equals((object)"rect"));
-            Assert.Throws<ArgumentException>(() => new Circle().Equals((object)null));
+            Assert.False(new RectangleF().Equals((object)"rect"));
+            Assert.False(new RectangleF().Equals((object)null));
+            Assert.False(new Circle().Equals((object)null));
+            Assert.False(new Circle().Equals((object)new RectangleF()));
             Assert.False(new Circle(Vector2.Zero, 1) == null);
+
+            Assert.True(new HashSet<RectangleF> { new RectangleF(1, 2, 3, 4) }.Contains(new RectangleF(1, 2, 3, 4)));
+            Assert.True(new HashSet<Circle> { new Circle(new Vector2(1, 2), 3) }.Contains(new Circle(new Vector2(1, 2), 3)));
         }
 
         [Fact]
