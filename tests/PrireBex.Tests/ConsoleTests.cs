@@ -64,7 +64,7 @@ namespace PrireBex.Tests
 
                 game.DiagnosticsManager.ConsoleObject.ToggleConsole();
                 Type(game, "RANDOM 4 5");
-                Assert.Equal(new[] { "4" + System.Environment.NewLine }, Output(game));
+                Assert.Equal(new[] { "4" }, Output(game));
             }
         }
 
@@ -104,7 +104,7 @@ namespace PrireBex.Tests
                 Assert.Equal(1, ((PingModule)game.ActiveModule).Pings);
 
                 Type(game, "EffectManager.Missing");
-                Assert.Contains("Could not find reference to: Missing" + System.Environment.NewLine, Output(game));
+                Assert.Contains("Could not find reference to: Missing", Output(game));
             }
         }
 

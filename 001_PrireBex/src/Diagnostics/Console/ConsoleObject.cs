@@ -107,12 +107,12 @@ namespace PrireBex.Diagnostics.Console
         }
 
         /// <summary>
-        /// Adds a string to the string buffer
+        /// Adds a string to the string buffer, one entry per line
         /// </summary>
         /// <param name="text"></param>
         public void OnTextPosted(string text)
         {
-            string[] lines = {text};
+            string[] lines = text.Split(StringSplitOperators, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < lines.Length; i++)
                 AddStringToBuffer(lines[i]);
         }
