@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -8,6 +9,7 @@ using PrireBex.Animation;
 using PrireBex.Drawing;
 using PrireBex.Drawing.Sprites;
 using PrireBex.Effects;
+using PrireBex.Effects.Particles;
 using PrireBex.Effects.Post;
 using PrireBex.Game;
 using PrireBex.Game.Entities;
@@ -105,6 +107,31 @@ namespace PrireBex.Tests
             public void Animate(string property, Vector4 value) { }
         }
 
+        /// <summary>
+        /// A caller's effect: counts its updates. Unless Reached is set beforehand, the first read of
+        /// IsActive (on the update thread) sets Reached and holds that thread until Released or half a second.
+        /// </summary>
+        private class Stall : IEffect
+        {
+            public readonly ManualResetEventSlim Reached = new ManualResetEventSlim(), Released = new ManualResetEventSlim();
+            public int Updates;
+            public bool IsAdditive { get { return false; } }
+            public bool IsActive
+            {
+                get
+                {
+                    if (!Reached.IsSet)
+                    {
+                        Reached.Set();
+                        Released.Wait(500);
+                    }
+                    return true;
+                }
+            }
+            public void Update(float elapsed) { Updates++; }
+            public void Draw(SpriteBatch sb) { }
+        }
+
         private static void Run(Action<TestGame, EffectModule> test)
         {
             using (var game = new TestGame(g => new EffectModule(g)))
@@ -142,6 +169,14 @@ namespace PrireBex.Tests
                 // Each lives 0.5 to 1.5 s, then goes back to the factory.
                 Assert.True(SpinWait.SpinUntil(() => trail.ActiveParticles.Count == 0, 3000));
                 m.EffectManager.ParticleManager.Retire(trail);
+
+                // A trail of six types keeps a start point for each: three particles each over 2.5 units.
+                var wide = new ParticleTrailInstance();
+                wide.Initialize(new ParticleTrail { ParticleTypes = Enumerable.Repeat(trail.Trail.ParticleTypes[0], 6).ToList() });
+                wide.SetPosition(new Vector2(100, 100));
+                wide.UpdatePosition(new Vector2(102.5f, 100));
+                wide.Update(0f);
+                Assert.Equal(18, wide.ActiveParticles.Count);
             });
         }
 
@@ -175,6 +210,27 @@ namespace PrireBex.Tests
 
                 m.Update(0.6f);
                 Assert.False(wave.IsActive);
+            });
+        }
+
+        [Fact]
+        public void EffectsClearedWhileTheUpdateThreadWalksThemLeaveItUpdatingTheNext()
+        {
+            Run((game, m) =>
+            {
+                // The scene clears its effects while the update thread is inside the list.
+                var stall = new Stall();
+                m.EffectManager.RegisterEffect(stall);
+                Assert.True(stall.Reached.Wait(3000));
+                m.EffectManager.ClearGenericEffects();
+                stall.Released.Set();
+                Thread.Sleep(200);
+
+                // It goes on to update what is registered next.
+                var next = new Stall();
+                next.Reached.Set();
+                m.EffectManager.RegisterEffect(next);
+                Assert.True(SpinWait.SpinUntil(() => next.Updates > 0, 2000));
             });
         }
 
@@ -217,6 +273,13 @@ namespace PrireBex.Tests
                 batch.EndAllAnimations();
                 m.Update(1f);
                 Assert.Equal(5, sprite.Positions.Count);
+
+                // A finish delegate runs when the run it came with ends; the replay runs without it.
+                int finished = 0;
+                batch.ExecuteInstruction(sprite, batch.Instructions[0], () => finished++);
+                for (int i = 0; i < 4; i++)
+                    m.Update(1f);
+                Assert.Equal(1, finished);
             });
         }
 
@@ -288,6 +351,19 @@ namespace PrireBex.Tests
                 Assert.Equal(SoundState.Playing, left.State);
                 Assert.Equal(0.5f, left.Volume, 4);
                 Assert.Equal(0.5f, left.Pan, 4);
+
+                // Played again to loop, a stopped instance that played once loops.
+                var once = m.SoundManager.PlayPositionalSound(sound, new Vector2(300, 0), 1f);
+                once.Stop();
+                m.SoundManager.PlayPositionalSound(once, new Vector2(300, 0), 1f, true);
+                Assert.True(once.IsLooped);
+
+                // An instance the caller disposes gives its slot back at the next update: more plays than slots.
+                for (int i = 0; i < 60; i++)
+                {
+                    m.SoundManager.PlayPositionalSound(sound, new Vector2(300, 0), 1f).Dispose();
+                    m.Update(0.016f);
+                }
             });
         }
 

@@ -39,8 +39,10 @@ namespace PrireBex.Animation
         /// </summary>
         public void Finished()
         {
+            // Read first, because a Loop or Reverse restart clears OnFinished.
+            AnimationInstance.AnimationFinishedDelegate onFinished = this.OnFinished;
             this.Batch.InstructionFinished(this.Target, this);
-            if (this.OnFinished != null) OnFinished();
+            if (onFinished != null) onFinished();
         }
     }
 }

@@ -142,21 +142,24 @@ namespace PrireBex.Effects
         /// </summary>
         public void UpdateGenericEffects(float elapsed)
         {
-            // Loop through active effects
-            for (int i = 0; i < this.ActiveEffects.Count; ++i)
+            // The list lock is held for the whole walk, so a clear or register on another thread
+            // cannot change the list under the index.
+            lock (this.ActiveEffects)
             {
-                // Remove finished effects
-                if (!this.ActiveEffects[i].IsActive && !this.IsDrawingGenericEffects)
+                // Loop through active effects
+                for (int i = 0; i < this.ActiveEffects.Count; ++i)
                 {
-                    lock (this.ActiveEffects)
+                    // Remove finished effects
+                    if (!this.ActiveEffects[i].IsActive && !this.IsDrawingGenericEffects)
                     {
                         this.ActiveEffects.RemoveAt(i);
+                        --i;
+                        continue;
                     }
-                    continue;
+                    // Update active effects
+                    if (this.ActiveEffects[i].IsActive)
+                        this.ActiveEffects[i].Update(elapsed);
                 }
-                // Update active effects
-                if (this.ActiveEffects[i].IsActive)
-                    this.ActiveEffects[i].Update(elapsed);
             }
         }
 

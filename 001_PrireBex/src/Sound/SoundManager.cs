@@ -217,11 +217,12 @@ namespace PrireBex.Sound
             float pan = MathHelper.Clamp((position.X - Listener.X) / C_MAX_LISTEN_DISTANCE, -1.0f, 1.0f);
 
             // The slot records the caller's own instance, so later updates drive that instance's
-            // volume and pan; it starts with those of its new position.
+            // volume and pan; it starts with those of its new position, and loops as asked.
             PositionalSoundInstance pos_sound = FreePositionalSounds.Dequeue();
             pos_sound.SoundEffectInstance = effect;
             effect.Volume = initial_vol;
             effect.Pan = pan;
+            effect.IsLooped = loop;
             // Paused and stopped instances are both started through Resume.
             if (pos_sound.SoundEffectInstance.State == SoundState.Paused
                 || pos_sound.SoundEffectInstance.State == SoundState.Stopped)
@@ -236,14 +237,13 @@ namespace PrireBex.Sound
         //Called from Update() so positional sounds keep their position relative to the listener. :)
         private void UpdatePositionalSounds()
         {
-            // Walks all 50 slots on each call. Inactive slots and slots whose instance has been
-            // disposed are skipped.
+            // Walks all 50 slots on each call. Inactive slots are skipped.
             for (int i = 0; i < PositionalSounds.Length; i++)
             {
-                if(PositionalSounds[i].IsActive && !PositionalSounds[i].SoundEffectInstance.IsDisposed){
-                    // Only playing sounds are rescaled. Paused or stopped ones fall to the else
-                    // branch and lose their slot.
-                    if (PositionalSounds[i].SoundEffectInstance.State == SoundState.Playing)
+                if(PositionalSounds[i].IsActive){
+                    // Only playing sounds are rescaled. Paused, stopped or disposed ones fall to the
+                    // else branch and lose their slot.
+                    if (!PositionalSounds[i].SoundEffectInstance.IsDisposed && PositionalSounds[i].SoundEffectInstance.State == SoundState.Playing)
                     {
                         //Update position (if our sound has an associated entity, that is.
                         if (PositionalSounds[i].SourceEntity != null)

@@ -19,9 +19,9 @@ namespace PrireBex.Effects.Particles
         // Could be made to return a particle and a bool... to tell if it has Max Capacity
         public static Particle GetParticle()
         {
-            ActiveParticles++;
             lock (FreeParticlesQueue)
             {
+                ActiveParticles++;
                 if (FreeParticlesQueue.Count > C_BUFFER /* This will speed things up... */)
                 {
                     return FreeParticlesQueue.Dequeue();

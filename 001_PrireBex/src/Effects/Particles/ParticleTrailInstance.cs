@@ -9,7 +9,7 @@ namespace PrireBex.Effects.Particles
         [System.Flags]
         public enum ParticleTrailFlags
         {
-            UseDirectionRotationForEmission
+            UseDirectionRotationForEmission = 1
         }
 
         public ParticleTrailFlags Flags = ParticleTrailFlags.UseDirectionRotationForEmission;
@@ -56,6 +56,8 @@ namespace PrireBex.Effects.Particles
         /// <param name="t">The trail we want to use</param>
         public void Initialize(ParticleTrail t)
         {
+            // One start point per particle type of the trail.
+            if (OldPosition.Length < t.ParticleTypes.Count) OldPosition = new Vector2[t.ParticleTypes.Count];
             for (int i = 0; i < OldPosition.Length; i++)
             {
                 OldPosition[i].X = 0;

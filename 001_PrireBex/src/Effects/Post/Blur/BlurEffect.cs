@@ -41,7 +41,8 @@ namespace PrireBex.Effects.Post.Blur
 
             buffer.ResolveScreenTexture(true);
 
-            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            // Immediate sends the sprite while the shader's pass is begun.
+            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             BlurShader.Begin();
             BlurShader.CurrentTechnique.Passes[0].Begin();

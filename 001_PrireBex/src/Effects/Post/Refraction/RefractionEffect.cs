@@ -105,9 +105,9 @@ namespace PrireBex.Effects.Post.Refraction
                     P_ViewportOffset.SetValue(new Vector2(t.RealOffset.X + drawTransform.Translation.X, 
                                                           t.RealOffset.Y + drawTransform.Translation.Y));
 
-                    // Each entry gets its own Begin and End, so the shader draws it with that
-                    // entry's parameter values.
-                    ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, drawTransform);
+                    // Each entry gets its own Begin and End, and Immediate sends its sprite while the
+                    // shader's pass is begun, so the shader draws it with that entry's parameter values.
+                    ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, drawTransform);
 
                     RefractionShader.Begin();
                     RefractionShader.CurrentTechnique.Passes[0].Begin();
