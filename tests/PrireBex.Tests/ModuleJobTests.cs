@@ -296,6 +296,21 @@ namespace PrireBex.Tests
                     Assert.Equal(0f, ordinary.Value);
                 }
             }
+
+            [Fact]
+            public void AnimateWithEveryInstanceInUseIsRefusedAndTheRunningOneGoesOn()
+            {
+                var running = new Tweened();
+                var refused = new Tweened();
+                var animator = new Animator(1);
+
+                animator.Animate(running, "Value", 0f, 10f, 0.2f);
+                Assert.Equal(0u, animator.Animate(refused, "Value", 0f, 10f, 0.2f));
+                animator.Update(0.3f);
+
+                Assert.Equal(10f, running.Value);
+                Assert.Equal(0f, refused.Value);
+            }
         }
 
         public class TaskScheduling
@@ -353,6 +368,20 @@ namespace PrireBex.Tests
                     Assert.Equal(1, ordinary);
                 }
             }
+
+            [Fact]
+            public void TaskWithNoDelayRunsOnTheNextUpdate()
+            {
+                int ran = 0;
+
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    game.ActiveModule.TaskScheduler.ScheduleTask(0f, () => ran++);
+                    RunFor(game, 0.1f);
+                    Assert.Equal(1, ran);
+                }
+            }
         }
 
         public class ButtonGlyphText
@@ -406,6 +435,42 @@ namespace PrireBex.Tests
                     Color[][] drawnTag = Render(game.GraphicsDevice, sb => text.Draw(sb, Color.White));
                     Color[][] glyph = Render(game.GraphicsDevice, sb => sb.DrawString(buttons, "'", new Vector2(8f, 8f), Color.White));
                     Assert.Equal(glyph, drawnTag);
+                }
+            }
+        }
+
+        public class ScrollingText
+        {
+            /// <summary>A text module that tells whether any two of its living texts overlap.</summary>
+            private sealed class CheckedTextModule : ScrollingTextModule
+            {
+                public CheckedTextModule(IDreamscapeGame game, SpriteFont font) : base(game, font, 5, false) { }
+
+                public bool AnyOverlap
+                {
+                    get
+                    {
+                        var alive = TextItems.Where(t => t.IsAlive).ToList();
+                        return alive.Any(t => alive.Any(o => o != t && o.Bounds.Intersects(t.Bounds)));
+                    }
+                }
+            }
+
+            [Fact]
+            public void TextPostedIntoATooSmallGapMovesClearOfBothTexts()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    SpriteFont font = game.ActiveModule.Content.Load<SpriteFont>(ResourcePool.Shared, "Fonts\\System");
+                    var texts = new CheckedTextModule(game, font);
+                    float height = font.MeasureString("+10").Y;
+
+                    // Two texts with a gap of half a text's height, and a third posted into the gap.
+                    texts.PostText("+10", Color.White, new Vector2(100f, 100f));
+                    texts.PostText("+10", Color.White, new Vector2(100f, 100f + height * 1.5f));
+                    texts.PostText("+10", Color.White, new Vector2(100f, 100f + height * 0.75f));
+                    Assert.False(texts.AnyOverlap);
                 }
             }
         }

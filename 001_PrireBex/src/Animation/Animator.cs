@@ -1,12 +1,13 @@
 /*
  * Animates named properties using a fixed pool of AnimationInstance objects, handing free ones out
  * through an AnimationQueue and taking them back once they stop. Animate takes a free instance and
- * initializes it. Update steps every active instance by the elapsed time and returns any that have
- * just finished. The cancel methods stop instances by ID, by target object, or all at once, and
- * return them to the queue. Update and the cancel methods lock on the Animator, but Animate does
- * not.
+ * initializes it, or returns ID 0 (no animation) when every instance is in use. Update steps every
+ * active instance by the elapsed time and returns any that have just finished. The cancel methods
+ * stop instances by ID, by target object, or all at once, and return them to the queue. Update and
+ * the cancel methods lock on the Animator, but Animate does not.
  */
 using System;
+using System.Linq;
 
 namespace PrireBex.Animation
 {
@@ -47,6 +48,9 @@ namespace PrireBex.Animation
                         Microsoft.Xna.Framework.Curve animCurve = null,
                         bool isImportant = false)
         {
+            // Only inactive instances wait in the free queue; with none the animation is refused.
+            if (!Animations.Any(a => !a.IsActive)) return 0;
+
             AnimationInstance ai = FreeAnimations.RequestAnimation();
 
             ai.Initialize(o, propName, valueOne, valueTwo, duration, finishedDelegate, animCurve);

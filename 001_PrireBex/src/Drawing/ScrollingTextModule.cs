@@ -4,7 +4,8 @@
  * and drops the text when the pool is empty. Update moves living items and returns each one to the
  * free queue on the update where it expires. Draw renders an optional background, an optional
  * shadow and the text, with alpha taken from DurationScale. Unless overlap is allowed, a new item
- * is pushed up or down until it clears the living items it touches.
+ * is pushed up or down, always the way it was first pushed, until it clears the living items it
+ * touches.
  */
 using System;
 using System.Collections;
@@ -112,14 +113,16 @@ namespace PrireBex.Drawing
 				}
 			}
 		}
-		private void FixOverlap(ScrollingTextItem item)
+		private void FixOverlap(ScrollingTextItem item, int direction = 0)
 		{
 			for(int i = 0; i < TextItems.Length; i++)
 			{
 				if(TextItems[i].IsAlive == false || TextItems[i] == item) continue;
 				if(item.Bounds.Intersects(TextItems[i].Bounds))
 				{
-					if(item.Position.Y >= TextItems[i].Position.Y)
+					// Once pushed one way the item keeps going that way, so it cannot bounce
+					// between two items whose gap is too small for it.
+					if(direction > 0 || (direction == 0 && item.Position.Y >= TextItems[i].Position.Y))
 					{
 						// When the new item is level with or below the other, it is moved down
 						// until its top sits 1 px below the other's bottom. With the other at Y
@@ -127,6 +130,7 @@ namespace PrireBex.Drawing
 						// the offset is 110 - 95 = 15, giving Y 121 and a top of 111.
 						float offset = (TextItems[i].Position.Y + TextItems[i].Origin.Y) - (item.Position.Y - item.Origin.Y);
 						item.Position.Y = (item.Position.Y + offset + 1);
+						direction = 1;
 					}
 					else
 					{
@@ -134,11 +138,12 @@ namespace PrireBex.Drawing
 						// sits 1 px above the other's top.
 						float offset = (item.Position.Y + item.Origin.Y) - (TextItems[i].Position.Y - TextItems[i].Origin.Y);
 						item.Position.Y = (item.Position.Y - offset - 1);
+						direction = -1;
 					}
 					item.UpdateBounds();
 					// Moving the item can create an overlap with an item the loop already passed,
 					// so the whole scan runs again until nothing intersects.
-					FixOverlap(item);
+					FixOverlap(item, direction);
 				}
 			}
 		}

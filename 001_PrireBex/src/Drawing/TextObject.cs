@@ -210,6 +210,7 @@ namespace PrireBex.Drawing
 
                                         parsingControlChars = true;
                                         controlCharStartIndex = i;
+                                        lastIndex = i;
                                     }
                                 }
                                 else

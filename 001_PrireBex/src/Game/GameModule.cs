@@ -930,6 +930,12 @@ namespace PrireBex.Game
                 }
             }
 
+            // Leave the static events, so a disposed module no longer handles them and can be freed.
+            Player.OnAwardUnlocked -= OnAwardUnlocked;
+            SignedInGamer.SignedIn -= SignedInGamer_SignedIn;
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+            NetworkSession.InviteAccepted -= NetworkSession_InviteAccepted;
+
             this.SoundManager.Dispose();
             this.NetworkManager.Dispose();
             this.EntityManager.Dispose();

@@ -59,7 +59,9 @@ namespace PrireBex.Game
             if (NextTaskID == uint.MaxValue) NextTaskID = 1u;
 
             var t = FreeTasks.Dequeue();
-            t.Delay = delay;
+            // A delay of zero or below still leaves the record live, so the task runs on the next
+            // counted update.
+            t.Delay = Math.Max(delay, float.Epsilon);
             t.Task = task;
             t.ID = NextTaskID++;
             t.IsImportant = important;
