@@ -184,14 +184,14 @@ namespace PrireBex
                     {
                         if (instance.ButtonLayout == MessageBoxButtonLayout.OKCancel)
                         {
-                            p.Input.ButtonA.VoidLastPress();
+                            p.Input.ButtonB.VoidLastPress();
                             if (instance.Delegate != null)
                                 instance.Delegate(MessageBoxResponse.Cancel);
                             instance.IsFadingOut = true;
                         }
                         else if (instance.ButtonLayout == MessageBoxButtonLayout.YesNo)
                         {
-                            p.Input.ButtonA.VoidLastPress();
+                            p.Input.ButtonB.VoidLastPress();
                             if (instance.Delegate != null)
                                 instance.Delegate(MessageBoxResponse.No);
                             instance.IsFadingOut = true;
@@ -264,7 +264,7 @@ namespace PrireBex
                         {
                             if (instance.ButtonLayout == MessageBoxButtonLayout.OKCancel)
                             {
-                                p.Input.ButtonA.VoidLastPress();
+                                p.Input.ButtonB.VoidLastPress();
                                 if (instance.Delegate != null)
                                     instance.Delegate(MessageBoxResponse.Cancel);
                                 instance.IsFadingOut = true;
@@ -272,7 +272,7 @@ namespace PrireBex
                             }
                             else if (instance.ButtonLayout == MessageBoxButtonLayout.YesNo)
                             {
-                                p.Input.ButtonA.VoidLastPress();
+                                p.Input.ButtonB.VoidLastPress();
                                 if (instance.Delegate != null)
                                     instance.Delegate(MessageBoxResponse.No);
                                 instance.IsFadingOut = true;

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PrireBex.Animation;
@@ -47,6 +49,13 @@ namespace PrireBex.Tests
         {
             input.Update(new GamePadState(Vector2.Zero, Vector2.Zero, 0f, 0f, buttons));
             return input;
+        }
+
+        /// <summary>The state of the sound instance kept in a private field of the owner's base class (null while none was played).</summary>
+        private static SoundState? StateOf(object owner, string field)
+        {
+            var instance = (SoundEffectInstance)owner.GetType().BaseType.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return instance?.State;
         }
 
         public class LogicSwitching
@@ -109,7 +118,10 @@ namespace PrireBex.Tests
         {
             private sealed class TestMenu : ScreenSet
             {
-                public TestMenu(GameModule module) : base(module) { }
+                public TestMenu(GameModule module, TransitionEffectEnum effect = TransitionEffectEnum.Fade) : base(module)
+                {
+                    TransitionEffect = effect;
+                }
 
                 public override void SetupScreens()
                 {
@@ -129,6 +141,12 @@ namespace PrireBex.Tests
             private sealed class OptionsScreen : RootScreen
             {
                 public OptionsScreen(GameModule module, ScreenSet set) : base(module, set) { }
+            }
+
+            private sealed class TestItem : Item
+            {
+                public override void LoadResources(ResourceManager content) { }
+                public override void Draw(SpriteBatch sb) { }
             }
 
             [Fact]
@@ -159,6 +177,83 @@ namespace PrireBex.Tests
                     Assert.Same(root, menu.ActiveScreens.Single());
                     Assert.Equal(2, root.Activations);
                     Assert.Equal(Color.TransparentBlack, menu.OverlayColor);
+                }
+            }
+
+            [Fact]
+            public void WithoutFadeTheTargetScreenStaysActive()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    var menu = new TestMenu(game.ActiveModule, ScreenSet.TransitionEffectEnum.None);
+                    Screen root = menu.GetScreen(typeof(RootScreen));
+                    Screen options = menu.GetScreen(typeof(OptionsScreen));
+
+                    // First screen of the set, then the same screen again, then another.
+                    menu.ChangeScreen(typeof(RootScreen));
+                    Assert.Same(root, menu.ActiveScreens.Single());
+                    menu.ChangeScreen(typeof(RootScreen), false);
+                    Assert.Same(root, menu.ActiveScreens.Single());
+                    menu.ChangeScreen(typeof(OptionsScreen));
+                    Assert.Same(options, menu.ActiveScreens.Single());
+                }
+            }
+
+            [Fact]
+            public void MenuSoundsPlayAgainAfterTheirLastPlayEnded()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    var menu = new TestMenu(game.ActiveModule, ScreenSet.TransitionEffectEnum.None);
+                    var root = (RootScreen)menu.GetScreen(typeof(RootScreen));
+                    root.Items.Add(new TestItem { OnUse = () => { } });
+                    root.Items.Add(new TestItem { OnUse = () => { } });
+                    menu.LoadBackSound("TestData\\Silence");
+                    root.LoadSelectionChangedSound("TestData\\Silence");
+                    root.LoadUseSound("TestData\\Silence");
+                    menu.ChangeScreen(typeof(RootScreen));
+
+                    // Each round: back to the root screen (which resets its selection), down one item, use it.
+                    for (int round = 0; round < 2; round++)
+                    {
+                        menu.ChangeScreen(typeof(OptionsScreen));
+                        menu.HandleInput(Press(new PlayerInput(), Buttons.B));
+                        root.Items.ChangeSelection(1);
+                        menu.HandleInput(Press(new PlayerInput(), Buttons.A));
+                        Assert.Equal(SoundState.Playing, StateOf(menu, "BackSoundEffectInstance"));
+                        Assert.Equal(SoundState.Playing, StateOf(root, "SelectionChangeSoundEffectInstance"));
+                        Assert.Equal(SoundState.Playing, StateOf(root, "UseSoundEffectInstance"));
+                        RunUntil(game, () => StateOf(menu, "BackSoundEffectInstance") == SoundState.Stopped
+                            && StateOf(root, "SelectionChangeSoundEffectInstance") == SoundState.Stopped
+                            && StateOf(root, "UseSoundEffectInstance") == SoundState.Stopped);
+                    }
+                }
+            }
+
+            [Fact]
+            public void RemovingAnItemKeepsTheSelectionOnAnItemInTheList()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    var list = new ItemList(game.ActiveModule);
+                    Item a = new TestItem(), b = new TestItem(), c = new TestItem();
+                    list.Add(a);
+                    list.Add(b);
+                    list.Add(c);
+
+                    // An item before the selected one.
+                    list.Select(c);
+                    list.Remove(a);
+                    Assert.Same(c, list[list.SelectedIndex]);
+
+                    // The selected item at index zero.
+                    list.Select(b);
+                    list.RemoveAt(0);
+                    Assert.Same(c, list[list.SelectedIndex]);
+                    Assert.True(c.IsSelected);
                 }
             }
         }
@@ -204,6 +299,32 @@ namespace PrireBex.Tests
                     Assert.Empty(answers);
                     Answer(p, Buttons.A);
                     Assert.Equal(new[] { MessageBoxResponse.Ok }, answers);
+                }
+            }
+
+            [Fact]
+            public void BAnswerToABoxDoesNotReachTheGameBehindIt()
+            {
+                using (var game = new TestGame(g => new TestModule(g)))
+                {
+                    game.Frames(1);
+                    GameModule module = game.ActiveModule;
+                    RunUntil(game, () => module.Players.GetPlayer(PlayerIndex.One) != null);
+                    Player p = module.Players.GetPlayer(PlayerIndex.One);
+                    var answers = new List<MessageBoxResponse>();
+
+                    // A box for this player, then a box any player may answer.
+                    PrireBex.MessageBox.Show(p, "Quit the game?", MessageBoxButtonLayout.YesNo, answers.Add);
+                    RunFor(game, 0.3f);
+                    Answer(p, Buttons.B);
+                    Assert.False(p.Input.ButtonB.IsNewlyPressed);
+                    RunFor(game, 0.3f);
+
+                    PrireBex.MessageBox.Show(null, "Start over?", MessageBoxButtonLayout.OKCancel, answers.Add);
+                    RunFor(game, 0.3f);
+                    Answer(p, Buttons.B);
+                    Assert.False(p.Input.ButtonB.IsNewlyPressed);
+                    Assert.Equal(new[] { MessageBoxResponse.No, MessageBoxResponse.Cancel }, answers);
                 }
             }
         }

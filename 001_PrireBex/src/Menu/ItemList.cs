@@ -126,19 +126,25 @@ namespace PrireBex.Menu
 
         public new void Remove(Item item)
         {
-            // Removing the selected item first moves the selection to index 0.
-            if (m_selected_index == this.IndexOf(item))
-                Select(0);
+            // Removing the selected item first moves the selection to the item that is index 0
+            // afterwards, and the index then follows its item down past the removed one.
+            int index = this.IndexOf(item);
+            if (m_selected_index == index)
+                Select(index == 0 ? 1 : 0);
 
             base.Remove(item);
+            if (index >= 0 && index < m_selected_index)
+                m_selected_index--;
         }
 
         public new void RemoveAt(int index)
         {
             if (m_selected_index == index)
-                Select(0);
+                Select(index == 0 ? 1 : 0);
 
             base.RemoveAt(index);
+            if (index < m_selected_index)
+                m_selected_index--;
         }
 
     }

@@ -68,6 +68,8 @@ namespace PrireBex.Menu
 				{
 					if (SelectionChangeSoundEffectInstance.State == SoundState.Paused)
 						SelectionChangeSoundEffectInstance.Resume();
+					else if (SelectionChangeSoundEffectInstance.State == SoundState.Stopped)
+						SelectionChangeSoundEffectInstance.Play();
 				}
 			}
 		}
@@ -95,6 +97,8 @@ namespace PrireBex.Menu
 				{
 					if (UseSoundEffectInstance.State == SoundState.Paused)
 						UseSoundEffectInstance.Resume();
+					else if (UseSoundEffectInstance.State == SoundState.Stopped)
+						UseSoundEffectInstance.Play();
 				}
 			}
 		}
@@ -170,7 +174,7 @@ namespace PrireBex.Menu
 			//A
 			if (inputState.ButtonA.IsNewlyPressed)
 			{
-				if (Items[Items.SelectedIndex].OnUse != null)
+				if (Items[Items.SelectedIndex].OnUse != null && Items[Items.SelectedIndex].Enabled)
 					PlayUseSound();
 				Items[Items.SelectedIndex].Use();
 			}

@@ -70,6 +70,8 @@ namespace PrireBex.Menu
 				{
 					if (BackSoundEffectInstance.State == SoundState.Paused)
 						BackSoundEffectInstance.Resume();
+					else if (BackSoundEffectInstance.State == SoundState.Stopped)
+						BackSoundEffectInstance.Play();
 				}
 			}
 		}
@@ -174,7 +176,7 @@ namespace PrireBex.Menu
 
 			if (TransitionEffect == TransitionEffectEnum.Fade)
 				BeginFadeToBlack();
-			else
+			else if (ActiveScreens.Count > 1)
 			{
 				ActiveScreens[0].Reset();
 				ActiveScreens.RemoveAt(0);
