@@ -17,11 +17,11 @@ namespace PrireBex.Animation
         /// <summary>
         /// Requests an animation from the free animation list
         /// </summary>
-        /// <returns>The AnimationInstance free for reuse</returns>
+        /// <returns>The AnimationInstance free for reuse, or null when none is free</returns>
         public AnimationInstance RequestAnimation()
         {
             AnimationInstance animation;
-            lock (this) animation = FreeAnimations.Dequeue();
+            lock (this) FreeAnimations.TryDequeue(out animation);
             return animation;
         }
 

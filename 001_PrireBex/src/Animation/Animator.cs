@@ -7,7 +7,6 @@
  * the cancel methods lock on the Animator, but Animate does not.
  */
 using System;
-using System.Linq;
 
 namespace PrireBex.Animation
 {
@@ -48,10 +47,9 @@ namespace PrireBex.Animation
                         Microsoft.Xna.Framework.Curve animCurve = null,
                         bool isImportant = false)
         {
-            // Only inactive instances wait in the free queue; with none the animation is refused.
-            if (!Animations.Any(a => !a.IsActive)) return 0;
-
             AnimationInstance ai = FreeAnimations.RequestAnimation();
+            // With no free instance the animation is refused.
+            if (ai == null) return 0;
 
             ai.Initialize(o, propName, valueOne, valueTwo, duration, finishedDelegate, animCurve);
             // Set after Initialize, so it applies to this run of the instance.
