@@ -123,6 +123,7 @@ namespace RabidGophers
             {
                 string fileName = Path.Combine(container.Path, "times_cache.dat");
 
+                FileStream stream = null;
                 try
                 {
                     List<List<BestTimeRecord>> sav = new List<List<BestTimeRecord>>();
@@ -131,7 +132,7 @@ namespace RabidGophers
                         File.Delete(fileName);
 
 
-                    FileStream stream = new FileStream(fileName, FileMode.Create);
+                    stream = new FileStream(fileName, FileMode.Create);
                     XmlSerializer serializer = new XmlSerializer(typeof(List<List<BestTimeRecord>>));
 
                     serializer.Serialize(stream, sav);
@@ -144,6 +145,9 @@ namespace RabidGophers
 
                 catch
                 {
+                    if (stream != null)
+                        stream.Dispose();
+
                     FailedReadWriteAttempts++;
 
                     if (FailedReadWriteAttempts >= C_MAX_FAILED_READ_WRITE_ATTEMPTS)
@@ -233,17 +237,27 @@ namespace RabidGophers
         /// <param name="reader"></param>
         internal static void ReadNetworkShare(PacketReader reader)
         {
-            int levelAmount = reader.ReadInt32();
-
-            for (int z = 0; z < levelAmount; z++)
+            try
             {
-                int timesCount = reader.ReadInt32();
+                int levelAmount = reader.ReadInt32();
 
-                for (int i = 0; i < timesCount; i++)
+                // A share never holds more levels than the game has.
+                if (levelAmount > (int)RabidGophersGameType.GopherSnipe + 1)
+                    levelAmount = (int)RabidGophersGameType.GopherSnipe + 1;
+
+                for (int z = 0; z < levelAmount; z++)
                 {
-                    ReportTime(z, reader.ReadString(), reader.ReadSingle(), true);
+                    int timesCount = reader.ReadInt32();
+
+                    for (int i = 0; i < timesCount; i++)
+                    {
+                        ReportTime(z, reader.ReadString(), reader.ReadSingle(), true);
+                    }
                 }
             }
+
+            // A share whose counts do not match what it holds is taken only as far as it reads.
+            catch { }
         }
     }
 }

@@ -110,7 +110,11 @@ namespace RabidGophers
 
         public static void EndCreateShareServer(IAsyncResult result)
         {
-            CurrentSession = NetworkSession.EndCreate(result);
+            try
+            {
+                CurrentSession = NetworkSession.EndCreate(result);
+            }
+            catch { ReturnToIdleState(); }
         }
 
         private static void ReturnToIdleState()

@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Net;
 using PrireBex.Game;
 using PrireBex.Menu;
 using RabidGophers;
@@ -256,6 +257,11 @@ namespace PrireBex.Tests.RabidGophers
                 Assert.Equal(0.2f, BitConverter.ToSingle(saved, 1));
                 Assert.Equal(0.6f, BitConverter.ToSingle(saved, 5));
                 Assert.Equal(0, saved[9]);
+
+                // An option losing an item before the chosen one keeps the chosen one.
+                var sensitivity = (ScalingTextMenu)Play.Get(menu.ActiveScreens[0], "m_sensitivity");
+                sensitivity.RemoveItem("Low");
+                Assert.Equal("High", sensitivity.SelectedName);
             }
             PrireBex.Settings.Game.EnableGore = true;
         }
@@ -320,6 +326,36 @@ namespace PrireBex.Tests.RabidGophers
                     Guide.SimulateTrialMode = true;
                 }
             }
+        }
+
+        [Fact]
+        public void TimesSharedByAnotherConsoleAreTakenAsLiveUpToTheEndOfThePacketAndForTheGamesLevelsOnly()
+        {
+            Play.SetStatic(typeof(BestTimesManager), "BestTimes", null);
+            void Share(int levels, params object[] counts)
+            {
+                var reader = new PacketReader();
+                var share = new BinaryWriter(reader.BaseStream);
+                share.Write(levels);
+                foreach (object o in counts)
+                {
+                    if (o is int count) share.Write(count);
+                    else if (o is string gamer) share.Write(gamer);
+                    else share.Write((float)o);
+                }
+                reader.Position = 0;
+                BestTimesManager.ReadNetworkShare(reader);
+            }
+
+            // The counts promise a second time the packet does not hold.
+            Share(4, 0, 0, 0, 2, "Peer", 30f);
+            BestTimeRecord shared = Assert.Single(BestTimesManager.GetFastestTimesForLevel((int)RabidGophersGameType.GopherSnipe));
+            Assert.Equal("Peer", shared.GamerTag);
+            Assert.True(shared.Live);
+
+            // A level the game does not have is not taken.
+            Share(5, 0, 0, 0, 0, 1, "Peer", 20f);
+            Assert.Empty(BestTimesManager.GetFastestTimesForLevel(4));
         }
 
         [Fact]

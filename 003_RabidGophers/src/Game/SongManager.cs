@@ -81,7 +81,7 @@ namespace RabidGophers.Game
                     }
                 }
                 else
-                    if (NewVolume == 1f) IsFading = false;
+                    if (NewVolume == PrireBex.Settings.Game.MusicVolume) IsFading = false;
             }
         }
     }

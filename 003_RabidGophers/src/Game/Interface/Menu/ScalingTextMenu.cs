@@ -72,8 +72,8 @@ namespace RabidGophers.Game.Interface.Menu
             {
                 if (ItemNames[i] == name)
                 {
-                    // If this item is selected, change focus to the previous item
-                    if (ItemIndex == i && i > 0)
+                    // If this item is selected, change focus to the previous item; if a later one is, follow it down
+                    if ((ItemIndex == i && i > 0) || ItemIndex > i)
                         ItemIndex--;
 
                     ItemCount--;
