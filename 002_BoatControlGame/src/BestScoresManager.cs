@@ -118,6 +118,7 @@ namespace BoatControl.Game
             {
                 string savePath = Path.Combine(container.Path, "times_cache.dat");
 
+                FileStream stream = null;
                 try
                 {
                     // Create a copy of the list.
@@ -129,7 +130,7 @@ namespace BoatControl.Game
                         File.Delete(savePath);
 
                     // Create the file.
-                    FileStream stream = new FileStream(savePath, FileMode.Create);
+                    stream = new FileStream(savePath, FileMode.Create);
 
                     // Serialize the scores.
                     XmlSerializer serializer = new XmlSerializer(typeof(List<BestScoreRecord>));
@@ -144,6 +145,8 @@ namespace BoatControl.Game
                 }
                 catch
                 {
+                    if (stream != null)
+                        stream.Dispose();
                     FailedReadWriteAttempts++;
                     if (FailedReadWriteAttempts >= C_MAX_FAILED_READ_WRITE_ATTEMPTS)
                     {

@@ -87,8 +87,21 @@ namespace BoatControl.Game
         }
         public static void EndCreateShareServer(IAsyncResult result)
         {
-            CurrentSession = NetworkSession.EndCreate(result);
-            Console.WriteLine("Finished creating share server");
+            try
+            {
+                NetworkSession session = NetworkSession.EndCreate(result);
+
+                // The share may have gone idle while the server was being created.
+                if (Status == BestScoresNetworkShareStatus.Receiving)
+                    CurrentSession = session;
+                else
+                    session.Dispose();
+                Console.WriteLine("Finished creating share server");
+            }
+            catch
+            {
+                ReturnToIdleState();
+            }
         }
         static void ReturnToIdleState()
         {

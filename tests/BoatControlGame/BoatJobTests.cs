@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,7 @@ using BoatControl.Game.Menu;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
 using PrireBex.Game;
 using PrireBex.Menu;
 using Xunit;
@@ -112,6 +114,23 @@ namespace PrireBex.Tests.BoatControlGame
                 Assert.Equal(120f, Step(ControllerSensitivity.Medium, 1f), 3);
                 Assert.Equal(45f, Step(ControllerSensitivity.Low, 0f), 3);
                 Assert.Equal(75f, Step(ControllerSensitivity.High, 0f), 3);
+
+                // Moving from one boat straight onto another lights the other's port alone.
+                var definitions = (List<BoatDefinition>)Play.Get(scene.BoatManager, "ActiveDefinitions");
+                Boat[] near = scene.BoatManager.ActiveBoats.Take(2).ToArray();
+                for (int i = 0; i < 2; i++)
+                {
+                    near[i].Spawn(definitions[i], new Vector2(300 + 30 * i, 600), Vector2.UnitX);
+                    near[i].IsOnScreen = true;
+                }
+                Play.Pad(input, Vector2.Zero);
+                foreach (Boat boat in near)
+                {
+                    ci.ReticlePosition = boat.Position;
+                    ci.Update(1 / 60f);
+                }
+                Assert.False(definitions[0].Port.IsSelected);
+                Assert.True(definitions[1].Port.IsSelected);
             }
         }
 
@@ -209,9 +228,12 @@ namespace PrireBex.Tests.BoatControlGame
             {
                 BoatModule module = Play.Module(game);
                 MainMenu menu = Play.Menu(game);
-                Play.StartRound(game);
+                SceneLogic scene = Play.StartRound(game);
                 Play.Settle(game);
                 Assert.False(module.IsGamePaused);
+
+                // A boat warns of a collision as play is paused, before the warning has ever sounded.
+                scene.BoatManager.ActiveBoats[0].RaiseProximityAlert();
 
                 foreach (Buttons resume in new[] { Buttons.A, Buttons.B, Buttons.Start })
                 {
@@ -231,6 +253,16 @@ namespace PrireBex.Tests.BoatControlGame
                 Assert.IsType<MainMenuRoot>(menu.ActiveScreens[0]);
                 Assert.Null(Play.Get(module, "CurrentLogic"));
             }
+        }
+
+        [Fact]
+        public void AScoreShareServerThatIsCreatedOnlyAfterTheShareWentIdleIsClosedNotKept()
+        {
+            int Open() { return NetworkSession.EndFind(NetworkSession.BeginFind(NetworkSessionType.PlayerMatch, 4, null, null, null)).Count; }
+            int open = Open();
+            Assert.Equal(BestScoresNetworkShareStatus.Idle, BestScoresNetworkShare.Status);
+            NetworkSession.BeginCreate(NetworkSessionType.PlayerMatch, 4, 31, BestScoresNetworkShare.EndCreateShareServer, null);
+            Assert.Equal(open, Open());
         }
 
         [Fact]

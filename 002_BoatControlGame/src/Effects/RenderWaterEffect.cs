@@ -37,7 +37,7 @@ namespace BoatControl.Game.Effects
             RefractionTexture.SetValue(rippleTexture);
             RippleSize.SetValue(rippleSize);
 
-            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             WaterShader.Begin();
             WaterShader.CurrentTechnique.Passes[0].Begin();
 

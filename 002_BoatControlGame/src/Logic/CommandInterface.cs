@@ -242,6 +242,7 @@ namespace BoatControl.Game.Logic
                         // Select the new boat
                         if (SelectedBoat != NearestBoat)
                         {
+                            ReleaseBoat(false);
                             SelectedBoat = NearestBoat;
                             SelectedBoat.Definition.Port.IsSelected = true;
                         }
@@ -426,7 +427,7 @@ namespace BoatControl.Game.Logic
             {
                 if (ParentModule.IsGamePaused)
                 {
-                    if (CollisionWarningSoundInstance.State == SoundState.Playing)
+                    if (CollisionWarningSoundInstance != null && CollisionWarningSoundInstance.State == SoundState.Playing)
                         CollisionWarningSoundInstance.Stop();
                 }
                 else
