@@ -93,27 +93,36 @@ namespace PrireBex
 
 							StorageRequests? LastSafeReq = null;
 							StorageRequests? SafeReq = SafeRequestDequeue();
-							while(SafeReq != null)
+							try
 							{
-								// A container is opened again only when the name changes. Requests
-								// A, A, B open A once for both A callbacks, dispose it, and then
-								// open B.
-								if(LastSafeReq == null || LastSafeReq.Value.ContainerName != SafeReq.Value.ContainerName)
+								while(SafeReq != null)
 								{
-									if(serviceContainer != null)
+									// A container is opened again only when the name changes. Requests
+									// A, A, B open A once for both A callbacks, dispose it, and then
+									// open B.
+									if(LastSafeReq == null || LastSafeReq.Value.ContainerName != SafeReq.Value.ContainerName)
 									{
-										serviceContainer.Dispose();
-										serviceContainer = null;
-										Thread.Sleep(10);
+										if(serviceContainer != null)
+										{
+											serviceContainer.Dispose();
+											serviceContainer = null;
+											Thread.Sleep(10);
+										}
+										serviceContainer = Device.OpenContainer(SafeReq.Value.ContainerName);
 									}
-									serviceContainer = Device.OpenContainer(SafeReq.Value.ContainerName);
+									// Callbacks run one after another on the worker thread and receive
+									// the container opened for their name. The loop disposes that
+									// container itself after the last callback that uses it.
+									SafeReq.Value.Delegate(serviceContainer);
+									LastSafeReq = SafeReq;
+									SafeReq = SafeRequestDequeue();
 								}
-								// Callbacks run one after another on the worker thread and receive
-								// the container opened for their name. The loop disposes that
-								// container itself after the last callback that uses it.
-								SafeReq.Value.Delegate(serviceContainer);
-								LastSafeReq = SafeReq;
-								SafeReq = SafeRequestDequeue();
+							}
+							catch(Exception)
+							{
+								// A callback that throws, or a container that cannot be opened
+								// (the device was removed), ends the batch with that request; the
+								// requests still queued are claimed as a new batch below.
 							}
 
 							if(serviceContainer != null)
@@ -123,19 +132,23 @@ namespace PrireBex
 							}
 
 							// Clearing both flags once the queue is empty frees storage for
-							// synchronous callers and for new async batches.
-							IsContainerOutstanding = false;
+							// synchronous callers and for new async batches. IsContainerAsync goes
+							// first, so a request made in between never finds storage held
+							// but not async, a state that no one would clear.
 							IsContainerAsync = false;
+							IsContainerOutstanding = false;
 						}
 						else if(!IsContainerOutstanding)
 						{
 							// Claims a new batch for requests that arrived after the last dequeue
-							// but before the flags above were cleared.
-							if(PendingStorageRequests.Count > 0)
-							{
-								IsContainerOutstanding = true;
-								IsContainerAsync = true;
-							}
+							// but before the flags above were cleared. The claim holds the queue's
+							// lock, as GetContainer does, so only one of them takes storage.
+							lock(PendingStorageRequests)
+								if(!IsContainerOutstanding && PendingStorageRequests.Count > 0)
+								{
+									IsContainerOutstanding = true;
+									IsContainerAsync = true;
+								}
 						}
 						// The loop polls every 10 ms rather than waiting on a signal.
 						Thread.Sleep(10);
@@ -167,17 +180,23 @@ namespace PrireBex
 		public static StorageContainer GetContainer(string containerName)
 		{
 			// Allows only one container at a time, and throws instead of waiting while any sync or
-			// async holder exists.
-			if(IsContainerOutstanding) throw new Exception("Current container is outstanding!");
-			// Reading CanSaveData can open the device selector or the warning box as a side
-			// effect, even when it then throws here.
-			if(!CanSaveData) throw new Exception("Currently cannot save data!");
+			// async holder exists. The check and the claim hold the queue's lock, as the worker's
+			// claim of a batch does.
+			lock(PendingStorageRequests)
+			{
+				if(IsContainerOutstanding) throw new Exception("Current container is outstanding!");
+				// Reading CanSaveData can open the device selector or the warning box as a side
+				// effect, even when it then throws here.
+				if(!CanSaveData) throw new Exception("Currently cannot save data!");
 
-			IsContainerOutstanding = true;
-			IsContainerAsync = false;
+				IsContainerOutstanding = true;
+				IsContainerAsync = false;
+			}
 			// The caller now owns the container and must hand it to ReleaseContainer, or every
-			// later request stays blocked.
-			return Device.OpenContainer(containerName);
+			// later request stays blocked. A container that cannot be opened (the device was
+			// removed) frees the slot again.
+			try { return Device.OpenContainer(containerName); }
+			catch { IsContainerOutstanding = false; throw; }
 		}
 		/// <summary>
 		/// Retrieves a StorageContainer from the current device for use in reading and writing files.
@@ -215,13 +234,14 @@ namespace PrireBex
 			}
 		}
 		/// <summary>
-		/// Releases the storage container. Should be called within the AsyncContainerFetchDelegate
-		/// so the module doesn't freak out.
+		/// Releases the storage container. May also be called within the AsyncContainerFetchDelegate,
+		/// where it changes nothing: the worker releases a batch's container after its last callback.
 		/// </summary>
 		public static void ReleaseContainer(StorageContainer container)
 		{
-			// Disposes the container and frees the outstanding slot, but leaves IsContainerAsync
-			// as it was.
+			// Disposes a GetContainer container and frees the outstanding slot. An async batch's
+			// container is left to the worker, which later callbacks may still share.
+			if(IsContainerAsync) return;
 			container.Dispose();
 			IsContainerOutstanding = false;
 		}

@@ -134,6 +134,56 @@ namespace PrireBex.Tests
         }
 
         [Fact]
+        public void AwardsLoadFromATruncatedFile()
+        {
+            Guide.SimulateTrialMode = false;
+            string file;
+            using (var game = new TestGame(g => new AwardModule(g)))
+            {
+                var p = StartPlayer(game);
+                p.UnlockAward(2);
+                p.UnlockAward(3);
+                file = AwardsFile(p);
+            }
+            using (var f = File.Open(file, FileMode.Open)) f.SetLength(3);
+
+            using (var game = new TestGame(g => new AwardModule(g)))
+            {
+                var p = StartPlayer(game);
+                Assert.True(p.Awards[1].Unlocked);
+                Assert.False(p.Awards[2].Unlocked);
+                p.UnlockAward(3);
+                Assert.Equal(4, new FileInfo(file).Length);
+            }
+        }
+
+        [Fact]
+        public void StorageCallbacksMayReleaseTheirContainerOrFail()
+        {
+            using (var game = new TestGame(g => new TestModule(g)))
+            {
+                for (int i = 0; i < 100 && !GlobalStorageManager.CanSaveData; i++) game.Frames(1);
+
+                // The first callback holds the batch until the second has joined it, then releases
+                // its container as the summary asks.
+                var joined = new System.Threading.ManualResetEventSlim();
+                bool? heldInSecond = null;
+                GlobalStorageManager.GetContainerAsync("Batch", c => { joined.Wait(2000); GlobalStorageManager.ReleaseContainer(c); });
+                GlobalStorageManager.GetContainerAsync("Batch", c => heldInSecond = GlobalStorageManager.IsContainerOutstanding);
+                joined.Set();
+
+                // A callback that fails leaves storage to the requests after it.
+                bool served = false;
+                GlobalStorageManager.GetContainerAsync("Batch", c => { throw new IOException("Device removed"); });
+                GlobalStorageManager.GetContainerAsync("Batch", c => served = true);
+
+                for (int i = 0; i < 100 && !served; i++) System.Threading.Thread.Sleep(20);
+                Assert.True(heldInSecond);
+                Assert.True(served);
+            }
+        }
+
+        [Fact]
         public void RumbleFadesOutOnThePlayersPad()
         {
             using (var game = new TestGame(g => new TestModule(g)))

@@ -338,11 +338,16 @@ namespace PrireBex.Game
 				{
 					var file = System.IO.File.Open(name, System.IO.FileMode.Open);
 					var reader = new System.IO.BinaryReader(file);
-					while (file.Position != file.Length)
+					try
 					{
-						//unlock the respective award WITHOUT saving progress and WITHOUT telling online clients
-						this.UnlockAward(reader.ReadUInt16(), true, true);
+						while (file.Position != file.Length)
+						{
+							//unlock the respective award WITHOUT saving progress and WITHOUT telling online clients
+							this.UnlockAward(reader.ReadUInt16(), true, true);
+						}
 					}
+					//a truncated file keeps the awards read before its last odd byte
+					catch (System.IO.EndOfStreamException) { }
 					reader.Close();
 					file.Dispose();
 				}
@@ -870,6 +875,9 @@ namespace PrireBex.Game
 		}
 		private void UpdateGamerInput()
 		{
+			//save last state for useful properties
+			LastPadState = CurrentPadState;
+
 			//Get current state of this players controller
 			CurrentPadState = GamePad.GetState(LocalPlayerIndex);
 
@@ -893,9 +901,6 @@ namespace PrireBex.Game
 			}
 			else if (CurrentPadState.IsConnected)
 				ThrownControllerDisconnectMessage = false;
-
-			//save last state for useful properties
-			LastPadState = CurrentPadState;
 		}
 
 		/// <summary>

@@ -45,7 +45,10 @@ namespace PrireBex.Game
         /// </summary>
         public void SortPlayersByNetworkGamer()
         {
-            Sort(NetworkGamerSortMethod);
+            lock (this)
+            {
+                Sort(NetworkGamerSortMethod);
+            }
         }
 
         private int NetworkGamerSortMethod(Player p1, Player p2)
@@ -241,7 +244,7 @@ namespace PrireBex.Game
                 for (int i = 0; i < Count; i++)
                 {
                     if (this[i].NetGamer == gamer)
-                        RemoveAt(i);
+                        RemoveAt(i--);
                 }
             }
         }

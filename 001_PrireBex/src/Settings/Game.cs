@@ -151,10 +151,11 @@ namespace PrireBex.Settings {
 		private static void HandleSave(StorageContainer container) {
 			string file_name = Path.Combine(container.Path, "settings_cache.dat");
 
+			FileStream fs = null;
 			try {
 				// FileMode.Create truncates an existing file, so each save rewrites all five
 				// fields from the start.
-				FileStream fs = new FileStream(file_name, FileMode.Create);
+				fs = new FileStream(file_name, FileMode.Create);
 				BinaryWriter writer = new BinaryWriter(fs);
 
 				writer.Seek(0, SeekOrigin.Begin);
@@ -172,7 +173,10 @@ namespace PrireBex.Settings {
 
 				IsSaveRequired = false;
 			}
-			catch {}
+			catch {
+				// Closing may fail again on the data still buffered, but it frees the file.
+				try { if (fs != null) fs.Dispose(); } catch {}
+			}
 		}
 
 	}
