@@ -34,8 +34,10 @@ namespace PrireBex.Tests
         {
             // The caller's part on leaving: both machines leave the session, the module it made disposed.
             Client.NetworkManager.LeaveGame();
+            if (Third != null) Third.NetworkManager.LeaveGame();
             Host.NetworkManager.LeaveGame();
             Client.Dispose();
+            if (Third != null) Third.Dispose();
             Guide.SimulateTrialMode = true;
             Player.DefaultAwardList.Clear();
             System.Environment.SetEnvironmentVariable("SAVE_DIR", null);
@@ -56,15 +58,16 @@ namespace PrireBex.Tests
         }
 
         private TestGame Game;
-        private NetModule Host, Client;
+        private NetModule Host, Client, Third;
 
-        /// <summary>One frame of the game (the host) and one update of the joining module.</summary>
+        /// <summary>One frame of the game (the host) and one update of each joining module.</summary>
         private void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
             {
                 Game.Frames(1);
                 Client.Update(1 / 60f);
+                if (Third != null) Third.Update(1 / 60f);
             }
         }
 
@@ -95,6 +98,24 @@ namespace PrireBex.Tests
             bool joined = false;
             Client.NetworkManager.JoinSession(found[0], () => joined = true);
             Assert.True(joined);
+        }
+
+        /// <summary>A third machine, made on the same game, joins the session.</summary>
+        private void ConnectThird()
+        {
+            Third = new NetModule(Game);
+            Step(4);
+            var found = NetworkSession.EndFind(NetworkSession.BeginFind(NetworkSessionType.SystemLink, 1, null, null, null));
+            bool joined = false;
+            Third.NetworkManager.JoinSession(found[0], () => joined = true);
+            Assert.True(joined);
+            StepUntil(() => Host.NetworkManager.ActiveSession.RemoteGamers.Count == 2);
+        }
+
+        /// <summary>A host entity that is synced before its Initialize has run.</summary>
+        private Entity Uninitialized()
+        {
+            return new PrireBex.Game.Spawn.PlayerSpawnPoint(Host, null, EntityTypeLibrary.GetType("PlayerSpawnPoint")) { IsNetworkMaster = true };
         }
 
         private static Player Local(GameModule m) { return m.Players.GetPlayer(PlayerIndex.One); }
@@ -161,6 +182,70 @@ namespace PrireBex.Tests
                 Host.NetworkManager.LeaveGame();
                 StepUntil(() => !Client.HasConnectionBeenAccepted);
                 Assert.Single(Client.Players);
+            }
+        }
+
+        [Fact]
+        public void ManyEntitiesMadeInTheLobbyReachTheJoinedMachineAndAreRemovedThere()
+        {
+            using (NewGame())
+            {
+                Connect();
+                StepUntil(() => Client.HasConnectionBeenAccepted);
+
+                // Made in one frame, their creations reach the client in one update.
+                var made = new List<Entity>();
+                for (int i = 0; i < 300; i++)
+                    made.Add(Host.EntityFactory.Request(EntityTypeLibrary.GetType("PlayerSpawnPoint"), null, 0, true, true));
+                StepUntil(() => made.TrueForAll(e => Client.EntityManager.GetNetworkEntity(e.ID) != null));
+
+                // A sync packet whose record has no length ends there; later packets are read.
+                var corrupt = new PacketWriter();
+                corrupt.Write((ushort)PrireBex.Networking.Messaging.SystemMessageTypes.ShadowSyncRequest);
+                corrupt.Write((ushort)0);
+                corrupt.Write(made[0].ID);
+                ((LocalNetworkGamer)Local(Host).NetGamer).SendData(corrupt, SendDataOptions.ReliableInOrder);
+                made[0].SetPosition(new Vector2(40, 50));
+                StepUntil(() => Client.EntityManager.GetNetworkEntity(made[0].ID).Position == new Vector2(40, 50));
+
+                foreach (var e in made) e.InvokeMethodOnNetworkShadows("Remove");
+                StepUntil(() => made.TrueForAll(e => Client.EntityManager.GetNetworkEntity(e.ID).IsFlaggedForRemoval));
+            }
+        }
+
+        [Fact]
+        public void EntitiesSyncedBeforeInitializationReachTheirGamersOnce()
+        {
+            using (NewGame())
+            {
+                Connect();
+                ConnectThird();
+                var session = Host.NetworkManager.ActiveSession;
+
+                // One entity synced twice, one synced to each joined machine in turn.
+                var twice = Uninitialized();
+                Host.NetworkManager.SyncEntityToAllGamers(twice);
+                Host.NetworkManager.SyncEntityToAllGamers(twice);
+                var each = Uninitialized();
+                Host.NetworkManager.SyncEntityToGamer(each, session.RemoteGamers[0]);
+                Host.NetworkManager.SyncEntityToGamer(each, session.RemoteGamers[1]);
+                twice.Initialize();
+                each.Initialize();
+                Step();
+
+                // More than a hundred wait at once; a record freed twice above would be handed to
+                // two of them, and one never sent.
+                var many = new List<Entity>();
+                for (int i = 0; i < 101; i++)
+                {
+                    many.Add(Uninitialized());
+                    Host.NetworkManager.SyncEntityToAllGamers(many[i]);
+                }
+                foreach (var e in many) e.Initialize();
+
+                StepUntil(() => Client.EntityManager.GetNetworkEntity(each.ID) != null && Third.EntityManager.GetNetworkEntity(each.ID) != null
+                    && many.TrueForAll(e => Client.EntityManager.GetNetworkEntity(e.ID) != null));
+                Assert.NotNull(Client.EntityManager.GetNetworkEntity(twice.ID));
             }
         }
     }

@@ -1,10 +1,10 @@
 /*
  * Creates networked entities, either at once or through a background worker. With no active
  * session, or while the session is in the lobby, each request is copied into a record from a pool
- * of 250 preallocated records and queued. A dedicated thread then dequeues the records one at a
- * time, creates each entity and returns the record to the pool. During play, requests are handled
- * directly on the calling thread. Each queue is locked on its own whenever either thread touches
- * it.
+ * of 250 preallocated records (a new record once the pool is empty) and queued. A dedicated thread
+ * then dequeues the records one at a time, creates each entity and returns the record to the pool.
+ * During play, requests are handled directly on the calling thread. Each queue is locked on its own
+ * whenever either thread touches it.
  */
 using System;
 using System.Collections.Generic;
@@ -115,7 +115,7 @@ namespace PrireBex.Networking {
 				EntityRequestRecord record = null;
 
 				lock (FreeRequests) {
-					record = FreeRequests.Dequeue();
+					record = FreeRequests.Count > 0 ? FreeRequests.Dequeue() : new EntityRequestRecord();
 				}
 
 				record.GamerID = gamerid;

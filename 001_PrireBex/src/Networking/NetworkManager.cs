@@ -72,10 +72,14 @@ namespace PrireBex.Networking
             else
             {
                 SyncEntityToGamerRecord r = GetPendingRecordForEntity(e);
-                if (r == null) lock (FreeEntitySyncs) r = FreeEntitySyncs.Dequeue();
-                r.Entity = e;
-                r.ToGamer = null;
-                lock(PendingEntitySyncs)PendingEntitySyncs.Add(r);
+                // An entity already waiting keeps its one record, so it is sent once.
+                if (r == null)
+                {
+                    lock (FreeEntitySyncs) r = FreeEntitySyncs.Count > 0 ? FreeEntitySyncs.Dequeue() : new SyncEntityToGamerRecord();
+                    r.Entity = e;
+                    r.ToGamer = null;
+                    lock(PendingEntitySyncs)PendingEntitySyncs.Add(r);
+                }
             }
         }
         public void SyncEntityToGamer(Entity e, NetworkGamer g)
@@ -94,10 +98,15 @@ namespace PrireBex.Networking
             else
             {
                 SyncEntityToGamerRecord r = GetPendingRecordForEntity(e);
-                if (r == null) lock (FreeEntitySyncs) r = FreeEntitySyncs.Dequeue();
-                r.Entity = e;
-                r.ToGamer = g;
-                lock (PendingEntitySyncs) PendingEntitySyncs.Add(r);
+                // A record waiting to go to all gamers covers g too; one waiting for another
+                // gamer keeps that gamer, and g gets a record of its own.
+                if (r == null || r.ToGamer != null)
+                {
+                    lock (FreeEntitySyncs) r = FreeEntitySyncs.Count > 0 ? FreeEntitySyncs.Dequeue() : new SyncEntityToGamerRecord();
+                    r.Entity = e;
+                    r.ToGamer = g;
+                    lock (PendingEntitySyncs) PendingEntitySyncs.Add(r);
+                }
             }
             e.SentToGamers.Add(g);
         }

@@ -336,10 +336,10 @@ namespace PrireBex.Networking.Messaging
                 {
                     gamerServer.ReceiveData(PacketReader, out gamer);
 
-                    //Ignore data sent from ourselves
-                    if (gamer.IsLocal)
+                    //Ignore data sent from ourselves, or from a gamer who has left (no sender)
+                    if (gamer == null || gamer.IsLocal)
                     {
-                        // Packets from local gamers are skipped by moving the reader to its end.
+                        // Such packets are skipped by moving the reader to its end.
                         PacketReader.Position = (int)PacketReader.Length; //sets position to 'eof'
                         continue;
                     }

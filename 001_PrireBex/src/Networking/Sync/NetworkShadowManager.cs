@@ -39,6 +39,9 @@ namespace PrireBex.Networking.Sync
 		}
 		public void SendMethodInvokeToShadow(ushort shadowID, string method)
 		{
+			// More invokes in one frame than the array holds make it grow; all are sent at once.
+			if (ActiveMethodInvokes == PendingNetworkShadowMethodInvokes.Length)
+				System.Array.Resize(ref PendingNetworkShadowMethodInvokes, ActiveMethodInvokes * 2);
 			PendingNetworkShadowMethodInvokes[ActiveMethodInvokes].ShadowID = shadowID;
 			PendingNetworkShadowMethodInvokes[ActiveMethodInvokes].MethodName = method;
 			ActiveMethodInvokes++;

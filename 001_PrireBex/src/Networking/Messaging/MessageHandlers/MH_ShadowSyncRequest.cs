@@ -42,7 +42,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
                 ReadStartPosition = reader.Position;
                 ushort dataSize = reader.ReadUInt16();
                 int expectedCompletionPosition = ReadStartPosition + dataSize;
-                if (dataSize == 0) throw new Exception("Checksum should never be a value of 0!");
+                if (dataSize == 0) break;
                 // A record needs room for at least its length and its ID. For example, a record
                 // starting at 10 with dataSize 12 ends at 22, which leaves 8 bytes for the shadow.
                 if (dataSize < sizeof(ushort) * 2 || expectedCompletionPosition > reader.Length)
