@@ -287,6 +287,8 @@ namespace PrireBex.Tests
                     RunFor(game, 0.3f);
                     Answer(p, Buttons.B);
                     Assert.Equal(new[] { MessageBoxResponse.No }, answers);
+                    // The B answer does not reach the game behind the box.
+                    Assert.False(p.Input.ButtonB.IsNewlyPressed);
                     RunFor(game, 0.3f);
                     Assert.False(PrireBex.MessageBox.IsVisible);
                     Assert.False(module.IsGamePaused);
@@ -299,32 +301,15 @@ namespace PrireBex.Tests
                     Assert.Empty(answers);
                     Answer(p, Buttons.A);
                     Assert.Equal(new[] { MessageBoxResponse.Ok }, answers);
-                }
-            }
-
-            [Fact]
-            public void BAnswerToABoxDoesNotReachTheGameBehindIt()
-            {
-                using (var game = new TestGame(g => new TestModule(g)))
-                {
-                    game.Frames(1);
-                    GameModule module = game.ActiveModule;
-                    RunUntil(game, () => module.Players.GetPlayer(PlayerIndex.One) != null);
-                    Player p = module.Players.GetPlayer(PlayerIndex.One);
-                    var answers = new List<MessageBoxResponse>();
-
-                    // A box for this player, then a box any player may answer.
-                    PrireBex.MessageBox.Show(p, "Quit the game?", MessageBoxButtonLayout.YesNo, answers.Add);
-                    RunFor(game, 0.3f);
-                    Answer(p, Buttons.B);
-                    Assert.False(p.Input.ButtonB.IsNewlyPressed);
                     RunFor(game, 0.3f);
 
+                    // Nor does a registered player's B answer to a box any player may answer.
+                    answers.Clear();
                     PrireBex.MessageBox.Show(null, "Start over?", MessageBoxButtonLayout.OKCancel, answers.Add);
                     RunFor(game, 0.3f);
                     Answer(p, Buttons.B);
                     Assert.False(p.Input.ButtonB.IsNewlyPressed);
-                    Assert.Equal(new[] { MessageBoxResponse.No, MessageBoxResponse.Cancel }, answers);
+                    Assert.Equal(new[] { MessageBoxResponse.Cancel }, answers);
                 }
             }
         }
