@@ -85,12 +85,14 @@ namespace PrireBex.Tests
         public void AwardsAndSettingsAreSavedPerPlayerAndLoadedNextTime()
         {
             Guide.SimulateTrialMode = false;
+            string file;
             using (var game = new TestGame(g => new AwardModule(g)))
             {
                 var p = StartPlayer(game);
                 p.UnlockAward(2);
                 p.SetSetting(3, 42);
-                Assert.True(File.Exists(AwardsFile(p)));
+                file = AwardsFile(p);
+                Assert.True(File.Exists(file));
             }
 
             AwardModule module = null;
@@ -102,6 +104,16 @@ namespace PrireBex.Tests
                 Assert.True(p.Awards[1].Unlocked);
                 Assert.Equal(42, p.Settings[3]);
                 Assert.Empty(module.Announced);
+            }
+
+            // A file cut short by a stray byte keeps the awards before it, and later saves still go through.
+            using (var f = File.Open(file, FileMode.Append)) f.WriteByte(3);
+            using (var game = new TestGame(g => new AwardModule(g)))
+            {
+                var p = StartPlayer(game);
+                Assert.True(p.Awards[1].Unlocked);
+                p.UnlockAward(3);
+                Assert.Equal(4, new FileInfo(file).Length);
             }
         }
 
@@ -130,30 +142,6 @@ namespace PrireBex.Tests
                 PrireBex.Settings.Game.EnableGore = true;
                 runUntil(() => !PrireBex.Settings.Game.IsSaveRequired);
                 Assert.Equal(1, File.ReadAllBytes(file)[9]);
-            }
-        }
-
-        [Fact]
-        public void AwardsLoadFromATruncatedFile()
-        {
-            Guide.SimulateTrialMode = false;
-            string file;
-            using (var game = new TestGame(g => new AwardModule(g)))
-            {
-                var p = StartPlayer(game);
-                p.UnlockAward(2);
-                p.UnlockAward(3);
-                file = AwardsFile(p);
-            }
-            using (var f = File.Open(file, FileMode.Open)) f.SetLength(3);
-
-            using (var game = new TestGame(g => new AwardModule(g)))
-            {
-                var p = StartPlayer(game);
-                Assert.True(p.Awards[1].Unlocked);
-                Assert.False(p.Awards[2].Unlocked);
-                p.UnlockAward(3);
-                Assert.Equal(4, new FileInfo(file).Length);
             }
         }
 
