@@ -30,7 +30,7 @@ namespace BoatControl.Game
         //Number of waypoints autopilot adds to the end of a boats path (port and docking point)
         public const int C_BOAT_DOCK_PATH_POINTS = 2;
 
-        //Amount, in radians, that a boat's rotation spins towards the next waypoint every frame
+        //Amount, in radians, that a boat turns between two frames of its sprite sheet
         public const float C_BOAT_ROTATION_PER_FRAME = 0.07570103f;
 
 

@@ -178,7 +178,7 @@ namespace BoatControl.Game.Logic
             // step 1: proximity test for fast, early reject
             float distance = Vector2.Distance(m_position, b2.Position);
             float collisionSpace = (Definition.CollisionRadius + b2.Definition.CollisionRadius);
-            if (distance < collisionSpace * 1.25f)
+            if (distance < collisionSpace * Constants.C_BOAT_WARNING_RADIUS_MULTIPLE)
             {
                 RaiseProximityAlert();
                 b2.RaiseProximityAlert();
@@ -213,7 +213,7 @@ namespace BoatControl.Game.Logic
             {
                 // An alarm point counts when it lies within 45 plus the boat's radius, e.g. 65 for
                 // radius 20.
-                float collision_range = 45f + Definition.CollisionRadius;
+                float collision_range = Constants.C_BOAT_LAND_WARNING_RADIUS + Definition.CollisionRadius;
 
                 closest.X = MathHelper.Clamp(Position.X, wb.WorldAlarmBounds.X, wb.WorldAlarmBounds.Right);
                 closest.Y = MathHelper.Clamp(Position.Y, wb.WorldAlarmBounds.Y, wb.WorldAlarmBounds.Bottom);
@@ -233,7 +233,7 @@ namespace BoatControl.Game.Logic
                             // roughly 45 degrees ahead, so hazards behind or beside the boat raise
                             // no alert. The loop stops at the first match, since one alert is
                             // enough.
-                            if (Vector2.Dot(closest, m_desired_direction) > 0.7f)
+                            if (Vector2.Dot(closest, m_desired_direction) > Constants.C_BOAT_LAND_WARNING_DOT_MIN)
                             {
                                 RaiseProximityAlert();
                                 break;
@@ -355,7 +355,7 @@ namespace BoatControl.Game.Logic
             else if (Rotation > MathHelper.TwoPi)
                 Rotation -= MathHelper.TwoPi;
 
-            RotationFrame = (int)Math.Round(Rotation / 0.07570103f);
+            RotationFrame = (int)Math.Round(Rotation / Constants.C_BOAT_ROTATION_PER_FRAME);
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace BoatControl.Game.Logic
             m_position.Y += m_velocity.Y;
 
             // step 4: collision detection for world bounds
-            if ((m_position.X < 50f && m_velocity.X < 0f) || (m_position.X > 1230f && m_velocity.X > 0f))
+            if ((m_position.X < Constants.C_RETICLE_BOUNDS_LEFT && m_velocity.X < 0f) || (m_position.X > Constants.C_RETICLE_BOUNDS_RIGHT && m_velocity.X > 0f))
             {
                 // Reflects only while the boat is past the margin and still moving outward, so a
                 // boat outside the edge flips once instead of every frame; BoatPath clamps path
@@ -411,7 +411,7 @@ namespace BoatControl.Game.Logic
                 MatchDirectionToVelocity();
             }
 
-            if ((m_position.Y < 35f && m_velocity.Y < 0f) || (m_position.Y > 685f && m_velocity.Y > 0f))
+            if ((m_position.Y < Constants.C_RETICLE_BOUNDS_TOP && m_velocity.Y < 0f) || (m_position.Y > Constants.C_RETICLE_BOUNDS_BOTTOM && m_velocity.Y > 0f))
             {
                 m_velocity.Y = -m_velocity.Y;
                 MatchDirectionToVelocity();
@@ -423,7 +423,7 @@ namespace BoatControl.Game.Logic
                 // RaiseProximityAlert resets the timer, so an alert stays on until 0.5 s after the
                 // last raise.
                 AlertDuration += elapsed;
-                if (AlertDuration >= 0.5f)
+                if (AlertDuration >= Constants.C_BOAT_ALERT_DURATION)
                     IsAlertActive = false;
             }
 
