@@ -96,9 +96,9 @@ namespace BoatControl.Game.Logic
             BoatDockedSound = ParentModule.Content.Load<SoundEffect>(ResourcePool.SOUND_EFFECTS, "Sounds\\Effects\\ship_docked");
 
             // Prepare the boat recyling stuff.
-            FreeBoats = new Queue<Boat>(20);
-            ActiveBoats = new List<Boat>(20);
-            for (int i = 0; i < 20; ++i)
+            FreeBoats = new Queue<Boat>(Constants.C_BOAT_MAX_BOATS);
+            ActiveBoats = new List<Boat>(Constants.C_BOAT_MAX_BOATS);
+            for (int i = 0; i < Constants.C_BOAT_MAX_BOATS; ++i)
             {
                 FreeBoats.Enqueue(new Boat(this));
             }
@@ -179,7 +179,7 @@ namespace BoatControl.Game.Logic
                 port.IsSelected = false;
             }
 
-            SpawnDelay = 12f;
+            SpawnDelay = Constants.C_BOAT_SPAWN_DELAY;
             SpawnTimer = 0;
         }
 
@@ -282,7 +282,7 @@ namespace BoatControl.Game.Logic
             foreach (var p in Ports)
                 p.Update(elapsed);
 
-            int autoDockBoatCount = 0;
+            int undockedBoatCount = 0;
 
             for (int i = 0; i < ActiveBoats.Count; ++i)
             {
@@ -319,7 +319,7 @@ namespace BoatControl.Game.Logic
                     ParentLogic.ScoreManager.AwardBoatDocked();
                     BoatDockedSound.Play();
 
-                    if (DreamRandom.Float() < 0.1f)
+                    if (DreamRandom.Float() < Constants.C_BOAT_QUICKSPAWN_PROBABILITY)
                     {
                         SpawnTimer = 0;
                     }
@@ -327,7 +327,7 @@ namespace BoatControl.Game.Logic
                         ParentLogic.EndGame();
                 }
                 else
-                    ++autoDockBoatCount;
+                    ++undockedBoatCount;
             }
 
             // Test for collision
@@ -359,7 +359,7 @@ namespace BoatControl.Game.Logic
                 }
             }
 
-            SpawnDelay = Math.Max(4f, SpawnDelay - SpawnDelay * 0.004f * elapsed);
+            SpawnDelay = Math.Max(Constants.C_BOAT_SPAWN_MIN, SpawnDelay - SpawnDelay * Constants.C_BOAT_SPAWN_ACCEL * elapsed);
             SpawnTimer -= elapsed;
 
             // With no boats on the water, shorten a long
@@ -370,14 +370,14 @@ namespace BoatControl.Game.Logic
             // Keep spawning until a boat hits a wall or another boat.
             if (SpawnTimer <= 0)
             {
-                float delayVary = SpawnDelay * 0.25f;
+                float delayVary = SpawnDelay * Constants.C_BOAT_SPAWN_RANDOM;
                 SpawnTimer = SpawnDelay + DreamRandom.Float(0, delayVary);
-                SpawnTimer += autoDockBoatCount * 0.05f;
+                SpawnTimer += undockedBoatCount * Constants.C_BOAT_SPAWN_UNDOCKED_DELAY;
                 SpawnRandomBoat();
 
                 // this is to ensure random burst periods
                 // wherein boats spawn quickly.
-                if (DreamRandom.Float() < 0.05f)
+                if (DreamRandom.Float() < Constants.C_BOAT_DOUBLESPAWN_PROBABILITY)
                     SpawnTimer = 0.25f;
             }
 
@@ -386,8 +386,7 @@ namespace BoatControl.Game.Logic
 
         private int SortBoats(Boat b1, Boat b2)
         {
-            float y = b1.Position.Y;
-            return y.CompareTo((b2.Position.Y));
+            return b1.Position.Y.CompareTo(b2.Position.Y);
         }
         #endregion
 
