@@ -50,15 +50,15 @@ namespace BoatControl.Game
                 return;
 
             // keep point within world bounds
-            if (point.X < 50)
-                point.X = 50;
-            else if (point.X > 1230)
-                point.X = 1230;
+            if (point.X < Constants.C_RETICLE_BOUNDS_LEFT)
+                point.X = Constants.C_RETICLE_BOUNDS_LEFT;
+            else if (point.X > Constants.C_RETICLE_BOUNDS_RIGHT)
+                point.X = Constants.C_RETICLE_BOUNDS_RIGHT;
 
-            if (point.Y < 35)
-                point.Y = 35;
-            else if (point.Y > 685)
-                point.Y = 685;
+            if (point.Y < Constants.C_RETICLE_BOUNDS_TOP)
+                point.Y = Constants.C_RETICLE_BOUNDS_TOP;
+            else if (point.Y > Constants.C_RETICLE_BOUNDS_BOTTOM)
+                point.Y = Constants.C_RETICLE_BOUNDS_BOTTOM;
 
             if (WaypointCount == 0)
             {

@@ -99,8 +99,8 @@ namespace BoatControl.Game.Logic
                 freeIndicator.TargetBoat = b;
                 freeIndicator.Position = Vector2.Zero;
 
-                freeIndicator.Position.X = MathHelper.Clamp(freeIndicator.TargetBoat.Position.X, 100, 1180);
-                freeIndicator.Position.Y = MathHelper.Clamp(freeIndicator.TargetBoat.Position.Y, 50, 670);
+                freeIndicator.Position.X = MathHelper.Clamp(freeIndicator.TargetBoat.Position.X, Constants.C_SCREEN_BOUND_LEFT, Constants.C_SCREEN_BOUND_RIGHT);
+                freeIndicator.Position.Y = MathHelper.Clamp(freeIndicator.TargetBoat.Position.Y, Constants.C_SCREEN_BOUND_TOP, Constants.C_SCREEN_BOUND_BOTTOM);
 
                 var direction = Vector2.Zero;
                 direction.X = b.Position.X - freeIndicator.Position.X;
@@ -125,7 +125,6 @@ namespace BoatControl.Game.Logic
             Font_24 = ParentModule.Content.Load<SpriteFont>(ResourcePool.Interface, "Fonts\\Pericles_24");
 
             ScoreBackground = ParentModule.Content.Load<Texture2D>(ResourcePool.Interface, "Textures\\Interface\\Game\\score_panel");
-            ReticleTexture = ParentModule.Content.Load<Texture2D>(ResourcePool.Interface, "Textures\\Interface\\reticle");
             ReticleTexture = ParentModule.Content.Load<Texture2D>(ResourcePool.Interface, "Textures\\Interface\\reticle");
             ReticleOrigin = new Vector2(ReticleTexture.Width * 0.5f, ReticleTexture.Height * 0.5f);
 
@@ -169,23 +168,23 @@ namespace BoatControl.Game.Logic
         {
             if (PrireBex.Game.GameModule.MasterPlayerInput.StickLeft.StickOrientation != Vector2.Zero)
             {
-                float movementDistance = (IsCreatingPath ? 250.0f : 600.0f) * elapsed;
+                float movementDistance = (IsCreatingPath ? Constants.C_RETICLE_SPEED_PATHING : Constants.C_RETICLE_SPEED_NORMAL) * elapsed;
 
                 if (PrireBex.Game.GameModule.MasterPlayerInput.Triggers.Right.IsPressed || PrireBex.Game.GameModule.MasterPlayerInput.Triggers.Left.IsPressed)
-                    movementDistance *= 2.0f;
+                    movementDistance *= Constants.C_RETICLE_SPEED_MODIFIER;
 
                 switch (ParentModule.Sensitivity)
                 {
                     case ControllerSensitivity.High:
-                        movementDistance *= 1.25f;
+                        movementDistance *= Constants.C_SENSITIVITY_MODIFIER_HIGH;
                         break;
 
                     case ControllerSensitivity.Medium:
-                        movementDistance *= 1.0f;
+                        movementDistance *= Constants.C_SENSITIVITY_MODIFIER_MEDIUM;
                         break;
 
                     case ControllerSensitivity.Low:
-                        movementDistance *= 0.75f;
+                        movementDistance *= Constants.C_SENSITIVITY_MODIFIER_LOW;
                         break;
                 }
 
@@ -194,17 +193,17 @@ namespace BoatControl.Game.Logic
                 ReticlePosition.Y -= PrireBex.Game.GameModule.MasterPlayerInput.StickLeft.StickOrientation.Y * movementDistance;
 
                 // Mask Reticle to display
-                if (ReticlePosition.X < 50)
-                    ReticlePosition.X = 50;
+                if (ReticlePosition.X < Constants.C_RETICLE_BOUNDS_LEFT)
+                    ReticlePosition.X = Constants.C_RETICLE_BOUNDS_LEFT;
 
-                else if (ReticlePosition.X > 1230)
-                    ReticlePosition.X = 1230;
+                else if (ReticlePosition.X > Constants.C_RETICLE_BOUNDS_RIGHT)
+                    ReticlePosition.X = Constants.C_RETICLE_BOUNDS_RIGHT;
 
-                if (ReticlePosition.Y < 35)
-                    ReticlePosition.Y = 35;
+                if (ReticlePosition.Y < Constants.C_RETICLE_BOUNDS_TOP)
+                    ReticlePosition.Y = Constants.C_RETICLE_BOUNDS_TOP;
 
-                else if (ReticlePosition.Y > 685)
-                    ReticlePosition.Y = 685;
+                else if (ReticlePosition.Y > Constants.C_RETICLE_BOUNDS_BOTTOM)
+                    ReticlePosition.Y = Constants.C_RETICLE_BOUNDS_BOTTOM;
 
 
                 // Releasing follow boat
@@ -464,8 +463,8 @@ namespace BoatControl.Game.Logic
 
                 indicator.Position = Vector2.Zero;
 
-                indicator.Position.X = MathHelper.Clamp(indicator.TargetBoat.Position.X, 100, 1180);
-                indicator.Position.Y = MathHelper.Clamp(indicator.TargetBoat.Position.Y, 50, 670);
+                indicator.Position.X = MathHelper.Clamp(indicator.TargetBoat.Position.X, Constants.C_SCREEN_BOUND_LEFT, Constants.C_SCREEN_BOUND_RIGHT);
+                indicator.Position.Y = MathHelper.Clamp(indicator.TargetBoat.Position.Y, Constants.C_SCREEN_BOUND_TOP, Constants.C_SCREEN_BOUND_BOTTOM);
 
                 var direction = Vector2.Zero;
                 direction.X = indicator.TargetBoat.Position.X - indicator.Position.X;
@@ -474,7 +473,7 @@ namespace BoatControl.Game.Logic
 
                 indicator.Rotation = (float)Math.Atan2(direction.Y, direction.X);
 
-                if (indicator.TargetBoat.Position.X >= 50 && indicator.TargetBoat.Position.X <= 1230 && indicator.TargetBoat.Position.Y >= 35 && indicator.TargetBoat.Position.Y <= 685)
+                if (indicator.TargetBoat.Position.X >= Constants.C_RETICLE_BOUNDS_LEFT && indicator.TargetBoat.Position.X <= Constants.C_RETICLE_BOUNDS_RIGHT && indicator.TargetBoat.Position.Y >= Constants.C_RETICLE_BOUNDS_TOP && indicator.TargetBoat.Position.Y <= Constants.C_RETICLE_BOUNDS_BOTTOM)
                 {
                     indicator.IsActive = false;
                     indicator.TargetBoat.IsOnScreen = true;
