@@ -50,7 +50,7 @@ namespace BoatControl.Game.Menu
                 }
             }
         }
-        BestScoreLine[] BestScoreLines = new BestScoreLine[50];
+        BestScoreLine[] BestScoreLines = new BestScoreLine[BestScoresManager.C_MAX_RECORDS];
 
         float BestScoresUpdateDelay = C_BESTSCORES_UPDATE_DELAY;
 
