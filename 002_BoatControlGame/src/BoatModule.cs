@@ -274,7 +274,7 @@ namespace BoatControl.Game
                                 Players.Add(player);
                             }
 
-                            SetMasterPlayer((Player)player);
+                            SetMasterPlayer(player);
                             found = true;
                             break;
                         }

@@ -98,7 +98,7 @@ namespace BoatControl.Game.Logic
         {
 
             if (GameModule.MasterPlayer != null)
-                BestScoresManager.ReportScore(GameModule.MasterPlayer.Name, (ushort)score, GameModule.MasterPlayer.LocalGamer != null && GameModule.MasterPlayer.LocalGamer.IsSignedInToLive, DateTime.Now.TimeOfDay.Ticks);
+                BestScoresManager.ReportScore(GameModule.MasterPlayer.Name, score, GameModule.MasterPlayer.LocalGamer != null && GameModule.MasterPlayer.LocalGamer.IsSignedInToLive, DateTime.Now.TimeOfDay.Ticks);
 
             ScoreString = score.ToString();
             ScoreOrigin = Font_32.MeasureString(ScoreString) * .5f;

@@ -89,8 +89,6 @@ namespace BoatControl.Game.Logic
             m_animation_sheet = selectedPortAnimation;
             m_animation_origin = new Vector2(selectedPortAnimation.SourceRectangle(0).Width * 0.5f,
                                              selectedPortAnimation.SourceRectangle(0).Height * 0.5f);
-            m_animation_origin = new Vector2(selectedPortAnimation.SourceRectangle(0).Width * 0.5f,
-                                 selectedPortAnimation.SourceRectangle(0).Height * 0.5f);
         }
 
         /// <summary>

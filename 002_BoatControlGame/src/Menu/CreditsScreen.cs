@@ -46,9 +46,9 @@ namespace BoatControl.Game.Menu
         public void Animate(String property, Vector2 value)
         {
             if (property == m_animatable_fields[0])
-                CurrentTitlePosition = (Vector2)value;
+                CurrentTitlePosition = value;
             else if (property == m_animatable_fields[1])
-                CurrentNamePosition = (Vector2)value;
+                CurrentNamePosition = value;
             else
                 throw new NotImplementedException("This property has not been implemented for animation!");
         }

@@ -195,14 +195,14 @@ namespace BoatControl.Game.Menu
             else
             {
                 ParentModule.SpriteBatch.End();
-                WaterEffect.Render(WaterTexture, WaterRefractionTexture, ((SystemComponent)ParentModule).ParentGame.TotalElapsedGameTime, WaveHeight, RippleSize, Wind);
+                WaterEffect.Render(WaterTexture, WaterRefractionTexture, ParentModule.ParentGame.TotalElapsedGameTime, WaveHeight, RippleSize, Wind);
                 ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
                 ParentModule.SpriteBatch.Draw(BannerTexture, new Vector2(205, 150), null, Color.White);
 
                 if (TextureDrawColor.A == 255)
                 {
-                    ParentModule.SpriteBatch.Draw(PressATexture, new Vector2(475, 360), null, new Color((byte)255, (byte)255, (byte)255, (byte)DreamMath.Pulsate(((SystemComponent)ParentModule).ParentGame.TotalElapsedGameTime, 15, 100, 255)));
+                    ParentModule.SpriteBatch.Draw(PressATexture, new Vector2(475, 360), null, new Color((byte)255, (byte)255, (byte)255, (byte)DreamMath.Pulsate(ParentModule.ParentGame.TotalElapsedGameTime, 15, 100, 255)));
                 }
                 else
                 {

@@ -22,17 +22,17 @@ namespace BoatControl.Game.Menu
 
             m_sound_volume = new ScalingTextMenu("Sound");
             m_sound_volume.Center = new Vector2(260, 230);
-            m_sound_volume.AddItem("Off", (object)0f);
-            m_sound_volume.AddItem("1", (object)0.1f);
-            m_sound_volume.AddItem("2", (object)0.2f);
-            m_sound_volume.AddItem("3", (object)0.3f);
-            m_sound_volume.AddItem("4", (object)0.4f);
-            m_sound_volume.AddItem("5", (object)0.5f);
-            m_sound_volume.AddItem("6", (object)0.6f);
-            m_sound_volume.AddItem("7", (object)0.7f);
-            m_sound_volume.AddItem("8", (object)0.8f);
-            m_sound_volume.AddItem("9", (object)0.9f);
-            m_sound_volume.AddItem("10", (object)1.0f);
+            m_sound_volume.AddItem("Off", 0f);
+            m_sound_volume.AddItem("1", 0.1f);
+            m_sound_volume.AddItem("2", 0.2f);
+            m_sound_volume.AddItem("3", 0.3f);
+            m_sound_volume.AddItem("4", 0.4f);
+            m_sound_volume.AddItem("5", 0.5f);
+            m_sound_volume.AddItem("6", 0.6f);
+            m_sound_volume.AddItem("7", 0.7f);
+            m_sound_volume.AddItem("8", 0.8f);
+            m_sound_volume.AddItem("9", 0.9f);
+            m_sound_volume.AddItem("10", 1.0f);
             m_sound_volume.OnItemChange = delegate
             {
                 float s = (float)m_sound_volume.SelectedValue;

@@ -219,7 +219,7 @@ namespace BoatControl.Game.Menu
 
                     posCenter.X += MathHelper.Lerp(25, 65, SelectionLerp);
 
-                    byte fade = (byte)MathHelper.Clamp(MathHelper.Lerp((float)NormalColor.R, (float)ActiveColor.R, SelectionLerp), 0, 255);
+                    byte fade = (byte)MathHelper.Clamp(MathHelper.Lerp(NormalColor.R, ActiveColor.R, SelectionLerp), 0, 255);
                     Color c = new Color(fade, fade, fade, (byte)255);
 
                     sb.DrawString(Font, ItemNames[ItemIndex], posCenter, c, 0f, Vector2.Zero, textScale, SpriteEffects.None, 1f);
