@@ -51,7 +51,7 @@ namespace BoatControl.Game
                     ShareScores();
                 }
                 else if (LastAction == BestScoresNetworkShareStatus.Sharing)
-                    ReceiveTimes();
+                    ReceiveScores();
             }
             else if (CurrentDelay > 0)
                 CurrentDelay -= elapsed;
@@ -78,7 +78,7 @@ namespace BoatControl.Game
             }
         }
 
-        static void ReceiveTimes()
+        static void ReceiveScores()
         {
             Status = BestScoresNetworkShareStatus.Receiving;
             CurrentDelay = C_RECEIVE_DELAY;
@@ -126,15 +126,15 @@ namespace BoatControl.Game
         {
             try
             {
-                AvailableNetworkSessionCollection a = NetworkSession.EndFind(result);
-                if (a.Count == 0)
+                AvailableNetworkSessionCollection sessions = NetworkSession.EndFind(result);
+                if (sessions.Count == 0)
                     ShareScores();
                 else
                 {
-                    int b = PrireBex.DreamRandom.Integer(0, a.Count);
-                    NetworkSession.BeginJoin(a[b], EndJoinShareServer, null);
+                    int id = PrireBex.DreamRandom.Integer(0, sessions.Count);
+                    NetworkSession.BeginJoin(sessions[id], EndJoinShareServer, null);
                 }
-                a.Dispose();
+                sessions.Dispose();
             }
             catch
             {
