@@ -50,7 +50,7 @@ namespace BoatControl.Game
         //Length of time the spawn manager waits between boats in seconds
         public const float C_BOAT_SPAWN_DELAY = 12.0f;
 
-        //Random component of boat spawn delay: +-0.25s in this case
+        //Random component of boat spawn delay: up to a quarter of the delay is added
         public const float C_BOAT_SPAWN_RANDOM = 0.25f;
 
         //Rate a boat's spawn delay accelerates
@@ -60,13 +60,13 @@ namespace BoatControl.Game
         public const float C_BOAT_SPAWN_MIN = 4f;
 
 
-        //Delay between a boat being unpresent and a new one spawning
+        //Delay added to the next spawn for each boat still at sea
         public const float C_BOAT_SPAWN_UNDOCKED_DELAY = 0.05f;
 
         //Chance that the spawn delay will be shortened
         public const float C_BOAT_QUICKSPAWN_PROBABILITY = 0.1f;
 
-        //Chance that the Spawn Manager will spawn over the max boat count
+        //Chance that the next boat follows in a quick burst
         public const float C_BOAT_DOUBLESPAWN_PROBABILITY = 0.05f;
 
 
@@ -80,7 +80,7 @@ namespace BoatControl.Game
         //Speed of the reticle when manipulating a boat path
         public const float C_RETICLE_SPEED_PATHING = 250;
 
-        //Multiplier set on the reticle when it is in autopilot mode
+        //Multiplier set on the reticle while a trigger is held
         public const float C_RETICLE_SPEED_MODIFIER = 2.0f;
 
 
@@ -90,7 +90,7 @@ namespace BoatControl.Game
         public const float C_SENSITIVITY_MODIFIER_LOW = 0.75f;
 
 
-        //Describe the legal input bounds for the reticle
+        //Bounds that hold the incoming boat indicators on screen
         public const int C_SCREEN_BOUND_LEFT = 100;
         public const int C_SCREEN_BOUND_RIGHT = 1180;
 

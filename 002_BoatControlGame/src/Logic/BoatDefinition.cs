@@ -11,7 +11,7 @@ namespace BoatControl.Game.Logic
     {
         #region Properties
 
-        //Maximum travel speed in pixels/second
+        //Maximum travel speed in pixels per update
         public float Speed { get; private set; }
 
         //Distance that this boat should be from a waypoint before it moves onto the next one
