@@ -11,7 +11,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private GameModule ParentGame;
         private NM_CreateEntity CreateEntityMessage;
 
-        public MH_CreateEntity(GameModule pg) : base(0x1b)
+        public MH_CreateEntity(GameModule pg) : base((ushort)SystemMessageTypes.CreateEntity)
         {
             this.ParentGame = pg;
             this.CreateEntityMessage = new NM_CreateEntity();

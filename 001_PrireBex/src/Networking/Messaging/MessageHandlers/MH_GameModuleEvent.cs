@@ -11,7 +11,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
     {
         GameModule ParentGame;
 
-        public MH_GameModuleEvent(GameModule pg) : base(11) 
+        public MH_GameModuleEvent(GameModule pg) : base((ushort)SystemMessageTypes.GameModuleEvent) 
         {
             ParentGame = pg;
         }

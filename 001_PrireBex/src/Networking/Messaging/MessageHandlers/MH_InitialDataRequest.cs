@@ -11,7 +11,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private GameModule ParentGame;
         private NM_InitialDataRequest Message;
 
-        public MH_InitialDataRequest(GameModule pg) : base(0x21)
+        public MH_InitialDataRequest(GameModule pg) : base((ushort)SystemMessageTypes.InitialDataRequest)
         {
             this.ParentGame = pg;
             this.Message = new NM_InitialDataRequest();

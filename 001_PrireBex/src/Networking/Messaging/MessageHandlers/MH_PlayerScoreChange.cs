@@ -11,7 +11,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private NM_PlayerScoreChange Message = new NM_PlayerScoreChange();
 
         public MH_PlayerScoreChange(GameModule pg)
-            : base(32)
+            : base((ushort)SystemMessageTypes.PlayerScoreChange)
         {
             ParentModule = pg;
         }

@@ -9,7 +9,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
         private GameModule ParentGame;
         private NM_PlayerSettings Message;
         public MH_PlayerSettings(GameModule pg)
-            : base(34)
+            : base((ushort)SystemMessageTypes.PlayerSettings)
         {
             ParentGame = pg;
             Message = new NM_PlayerSettings();

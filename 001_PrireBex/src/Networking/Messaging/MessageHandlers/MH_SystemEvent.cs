@@ -13,7 +13,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
 		private PrireBex.Game.GameModule ParentGame;
 		
 		public MH_SystemEvent(PrireBex.Game.GameModule pg)
-			: base(10)
+			: base((ushort)SystemMessageTypes.SystemEvent)
 		{
 			ParentGame = pg;
 		}

@@ -43,7 +43,7 @@ namespace PrireBex.Networking.Messaging.Messages
             set { editorGUID = value; }
         }
 
-        public NM_CreateEntity() : base(27) { }
+        public NM_CreateEntity() : base((ushort)SystemMessageTypes.CreateEntity) { }
 
         public override void Read(Microsoft.Xna.Framework.Net.PacketReader reader)
         {

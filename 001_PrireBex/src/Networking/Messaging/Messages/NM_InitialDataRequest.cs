@@ -8,7 +8,7 @@ namespace PrireBex.Networking.Messaging.Messages
         public byte GamerID;
         public bool IsResponse;
 
-        public NM_InitialDataRequest() : base(33)
+        public NM_InitialDataRequest() : base((ushort)SystemMessageTypes.InitialDataRequest)
         {
         }
 

@@ -30,7 +30,7 @@ namespace PrireBex.Networking.Messaging.Messages
         }
 
         public NM_PlayerScoreChange()
-            : base(32)
+            : base((ushort)SystemMessageTypes.PlayerScoreChange)
         {
 
         }

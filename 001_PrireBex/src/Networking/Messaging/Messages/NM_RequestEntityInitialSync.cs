@@ -7,7 +7,7 @@ namespace PrireBex.Networking.Messaging.Messages
     {
         public ushort ID { get; set; }
 
-        public NM_RequestEntityInitialSync() : base(0x23)
+        public NM_RequestEntityInitialSync() : base((ushort)SystemMessageTypes.RequestEntityInitialSync)
         {
         }
 
