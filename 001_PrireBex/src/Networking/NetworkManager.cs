@@ -360,7 +360,7 @@ namespace PrireBex.Networking
                     ParentModule.ShadowManager.ActiveMethodInvokes = 0;
                 }
             }
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < NetworkShadowManager.C_MESSAGE_QUEUE_LENGTH; i++)
             {
                 if (ParentModule.ShadowManager.PendingLocalShadowMethodInvokeRequest[i].IsPending)
                 {
@@ -379,7 +379,7 @@ namespace PrireBex.Networking
                         ParentModule.ShadowManager.PendingLocalShadowMethodInvokeRequest[i]
                             .PendingDuration++;
                         if (ParentModule.ShadowManager.PendingLocalShadowMethodInvokeRequest[i]
-                            .PendingDuration >= 300)
+                            .PendingDuration >= NetworkShadowManager.C_MAX_MESSAGE_PEND_DURATION)
                             ParentModule.ShadowManager.PendingLocalShadowMethodInvokeRequest[i].IsPending = false;
 
                     }

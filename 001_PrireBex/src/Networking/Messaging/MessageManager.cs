@@ -340,7 +340,7 @@ namespace PrireBex.Networking.Messaging
                     if (gamer == null || gamer.IsLocal)
                     {
                         // Such packets are skipped by moving the reader to its end.
-                        PacketReader.Position = (int)PacketReader.Length; //sets position to 'eof'
+                        PacketReader.Position = PacketReader.Length; //sets position to 'eof'
                         continue;
                     }
 
@@ -352,7 +352,7 @@ namespace PrireBex.Networking.Messaging
                     if (!NetworkMessageHandlers.TryGetValue(type, out hdlr))
                     {
                         //Ignore message types we have no handler for
-                        PacketReader.Position = (int)PacketReader.Length;
+                        PacketReader.Position = PacketReader.Length;
                         continue;
                     }
 
@@ -362,7 +362,7 @@ namespace PrireBex.Networking.Messaging
                     lock (hdlr)
                         hdlr.HandleIncomingMessage(PacketReader);
                     if(PacketReader.Position != PacketReader.Length)
-                        PacketReader.Position = (int)PacketReader.Length;
+                        PacketReader.Position = PacketReader.Length;
                 }
             }
         }

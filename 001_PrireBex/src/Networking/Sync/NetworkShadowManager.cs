@@ -59,7 +59,7 @@ namespace PrireBex.Networking.Sync
 				ushort longest_pend_duration = 0;
 				int pending_request_id = 0;
 
-				for (int ii = 0; ii < 50; ii++)
+				for (int ii = 0; ii < C_MESSAGE_QUEUE_LENGTH; ii++)
 				{
 					if (PendingLocalShadowMethodInvokeRequest[ii].IsPending == false)
 					{
@@ -145,7 +145,7 @@ namespace PrireBex.Networking.Sync
 			LocalNetworkObjects.Clear();
 			ActiveShadows.Clear();
 			ActiveMethodInvokes = 0;
-			for (int ii = 0; ii < 50; ii++)
+			for (int ii = 0; ii < C_MESSAGE_QUEUE_LENGTH; ii++)
 				PendingLocalShadowMethodInvokeRequest[ii].IsPending = false;
 		}
 	}

@@ -59,7 +59,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
                     continue;
                 }
 
-                INetworkShadowSyncObject sso = ParentGame.ShadowManager.ActiveShadows[shadowID] as INetworkShadowSyncObject;
+                INetworkShadowSyncObject sso = ParentGame.ShadowManager.ActiveShadows[shadowID];
                 if (sso == null)
                 {
                     reader.Position = expectedCompletionPosition;
