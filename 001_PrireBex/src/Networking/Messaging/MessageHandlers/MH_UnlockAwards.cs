@@ -20,7 +20,7 @@ namespace PrireBex.Networking.Messaging.MessageHandlers
 
         public override void HandleIncomingMessage(PacketReader reader)
         {
-            // Read adds to the list without clearing it, so the last packet's awards go first.
+            // Read adds to the list without clearing it, so the last packet's awards are cleared first.
             Message.AwardsToUnlock.Clear();
             Message.Read(reader);
             Player player = ParentModule.Players.GetPlayer(Message.GamerID);

@@ -68,9 +68,9 @@ namespace PrireBex.Physics.Dynamics.Springs
 
 		#region Private Methods
 
-		internal static bool IsDisposed(Spring controller)
+		internal static bool IsDisposed(Spring spring)
 		{
-			return controller.IsDisposed;
+			return spring.IsDisposed;
 		}
 
 		#endregion
