@@ -571,7 +571,7 @@ namespace PrireBex.Game.Entities
             if (CollisionBody != null)
                 OrientationObject = this.CollisionBody;
             else
-                OrientationObject = new StaticEntitiyOrientation();
+                OrientationObject = new StaticEntityOrientation();
 
             if (CollisionGeometry != null)
                 this.CollisionGeometry.OnCollision = new Geom.CollisionEventHandler(OnCollision);

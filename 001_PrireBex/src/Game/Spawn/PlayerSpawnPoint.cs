@@ -33,7 +33,7 @@ namespace PrireBex.Game.Spawn
 
         protected override void InitializePhysicsAndCollision()
         {
-            OrientationObject = new StaticEntitiyOrientation();
+            OrientationObject = new StaticEntityOrientation();
         }
 
         public override RectangleF CreateBoundsRectangleF()

@@ -307,7 +307,7 @@ namespace PrireBex.Game.Entities.Objects
         /// </summary>
         protected override void InitializePhysicsAndCollision()
         {
-            OrientationObject = new StaticEntitiyOrientation();
+            OrientationObject = new StaticEntityOrientation();
         }
 
         public override void Update(float elapsed)

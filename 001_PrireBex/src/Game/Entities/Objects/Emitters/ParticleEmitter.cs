@@ -115,7 +115,7 @@ namespace PrireBex.Game.Entities.Objects.Emitters
         /// </summary>
         protected override void InitializePhysicsAndCollision()
         {
-            OrientationObject = new StaticEntitiyOrientation();
+            OrientationObject = new StaticEntityOrientation();
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace PrireBex.Game.Entities.Objects.Emitters
         /// </summary>
         protected override void InitializePhysicsAndCollision()
         {
-            OrientationObject = new StaticEntitiyOrientation();
+            OrientationObject = new StaticEntityOrientation();
         }
 
         public override void Update(float elapsed)

@@ -6,9 +6,9 @@ using Microsoft.Xna.Framework;
 
 namespace PrireBex.Game.Entities
 {
-    public class StaticEntitiyOrientation : IEntityOrientation
+    public class StaticEntityOrientation : IEntityOrientation
     {
-        #region IEntityOrienatation Implementation
+        #region IEntityOrientation Implementation
 
         public float PreviousRotation { get; set; }
         public Vector2 PreviousPosition { get; set; }
