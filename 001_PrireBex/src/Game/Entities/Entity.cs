@@ -82,17 +82,17 @@ namespace PrireBex.Game.Entities
             if (ID != 0)
             {
                 if (ControllingPlayer == null || !ControllingPlayer.IsLocal)
-                    Entity.EntityIDPool.RetireID((int)ID);
+                    Entity.EntityIDPool.RetireID(ID);
                 else
                 {
                     if (ID > 1000)
                     {
                         while (ID > 1000)
                             ID -= 1000;
-                        ControllingPlayer.AvailableEntityIDs.RetireID((int)ID);
+                        ControllingPlayer.AvailableEntityIDs.RetireID(ID);
                     }
                     else
-                        Entity.EntityIDPool.RetireID((int)ID);
+                        Entity.EntityIDPool.RetireID(ID);
                 }
             }
             ID = 0;
@@ -257,7 +257,7 @@ namespace PrireBex.Game.Entities
         protected void SetSyncDelay(float delay)
         {
             SyncDelay = delay;
-            SmoothingDecay = 1.0f / (float)SyncDelay;
+            SmoothingDecay = 1.0f / SyncDelay;
         }
 
         protected float CurrentSmoothing { get; private set; }
@@ -301,20 +301,20 @@ namespace PrireBex.Game.Entities
             DueForSync = false;
             TimeToSync = this.SyncDelay; //Sync Object
 
-            writer.Write((UInt16)ID);
+            writer.Write(ID);
             writer.Write((Byte)LocalSyncFlags);
             if ((LocalSyncFlags & EntityNetSyncFlagsEnum.SyncPosition) == EntityNetSyncFlagsEnum.SyncPosition)
-                writer.Write((UInt32)Compression.Pack(OrientationObject.Position));
+                writer.Write(Compression.Pack(OrientationObject.Position));
             if ((LocalSyncFlags & EntityNetSyncFlagsEnum.SyncRotation) == EntityNetSyncFlagsEnum.SyncRotation)
-                writer.Write((Byte)Compression.PackRotation(OrientationObject.Rotation));
+                writer.Write(Compression.PackRotation(OrientationObject.Rotation));
             if ((LocalSyncFlags & EntityNetSyncFlagsEnum.SyncLinearVelocity) == EntityNetSyncFlagsEnum.SyncLinearVelocity)
-                writer.Write((UInt32)Compression.Pack(OrientationObject.LinearVelocity));
+                writer.Write(Compression.Pack(OrientationObject.LinearVelocity));
             if ((LocalSyncFlags & EntityNetSyncFlagsEnum.SyncAngularVelocity) == EntityNetSyncFlagsEnum.SyncAngularVelocity)
                 writer.Write(OrientationObject.AngularVelocity);
             if ((LocalSyncFlags & EntityNetSyncFlagsEnum.SyncDamageModule) == EntityNetSyncFlagsEnum.SyncDamageModule)
             {
                 if (IsDestroyable)
-                    writer.Write((UInt16)DamageModule.CurrentHitpoints);
+                    writer.Write(DamageModule.CurrentHitpoints);
                 else
                     writer.Write((UInt16)0);
             }

@@ -167,22 +167,22 @@ namespace PrireBex.Game.Entities {
             // Sound effect
             if (ExplosionSoundEffect != null) {
                 if (ExplosionSoundEffectInstance == null) {
-                    ExplosionSoundEffectInstance = ((GameModule)ParentModule).SoundManager.PlayPositionalSound(ExplosionSoundEffect, position, 1.0f, false);
+                    ExplosionSoundEffectInstance = ParentModule.SoundManager.PlayPositionalSound(ExplosionSoundEffect, position, 1.0f, false);
                 }
                 else {
-                    ((GameModule)ParentModule).SoundManager.PlayPositionalSound(ExplosionSoundEffectInstance, position, 1.0f, false);    
+                    ParentModule.SoundManager.PlayPositionalSound(ExplosionSoundEffectInstance, position, 1.0f, false);    
                 }
             }
 
             // Particle effect
             if (ExplosionParticleEffect != null) {
-                ExplosionEffectEmitter = ((GameModule)ParentModule).EffectManager.ParticleManager.CreateParticleEmitter(ExplosionParticleEffect, position, false);
+                ExplosionEffectEmitter = ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(ExplosionParticleEffect, position, false);
             }
 
             // Shockwave
             if (ExplosionShockwave != null) {
                 this.ExplosionShockwave.Initialize(position, 5, ExplosionShockwaveEndSize, ExplosionShockwaveDuration, ExplosionShockwaveStrength);
-                ((GameModule)ParentModule).EffectManager.RegisterEffect(this.ExplosionShockwave);
+                ParentModule.EffectManager.RegisterEffect(this.ExplosionShockwave);
             }
         }
 
@@ -200,11 +200,11 @@ namespace PrireBex.Game.Entities {
         protected void PlayLaunchSoundEffect() {
             if (LaunchSoundEffect != null) {
                 if (LaunchSoundEffectInstance == null) {
-                    LaunchSoundEffectInstance = ((GameModule)ParentModule).SoundManager.PlayPositionalSound(LaunchSoundEffect, Position, 1.0f,
+                    LaunchSoundEffectInstance = ParentModule.SoundManager.PlayPositionalSound(LaunchSoundEffect, Position, 1.0f,
                         false);
                 }
                 else {
-                    ((GameModule)ParentModule).SoundManager.PlayPositionalSound(LaunchSoundEffectInstance, Position, 1.0f, false);
+                    ParentModule.SoundManager.PlayPositionalSound(LaunchSoundEffectInstance, Position, 1.0f, false);
                 }
             }
         }

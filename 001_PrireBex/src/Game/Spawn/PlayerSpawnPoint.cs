@@ -45,7 +45,7 @@ namespace PrireBex.Game.Spawn
         {
             if (Settings.Environment.IsEditor)
             {
-                ParentModule.SpriteBatch.Draw(SpawnPointIcon, Position, null, Color.White, 0.0f, new Vector2((float)(SpawnPointIcon.Width / 2), (float)(SpawnPointIcon.Height / 2)), 1.0f, SpriteEffects.None, 1.0f);
+                ParentModule.SpriteBatch.Draw(SpawnPointIcon, Position, null, Color.White, 0.0f, new Vector2(SpawnPointIcon.Width / 2, SpawnPointIcon.Height / 2), 1.0f, SpriteEffects.None, 1.0f);
             }
         }
     }

@@ -51,9 +51,9 @@ namespace PrireBex.Game.Level.Layout {
 
 			// Calculate the source rectangle for each block, and execute any required animations
 			for (int i = 0; i < LayoutBlocks.Count; i++) {
-				// SourceSheet is cast to an index into the resources' active sprite sheets, so
+				// SourceSheet is an index into the resources' active sprite sheets, so
 				// that sheet must already be present when this runs.
-				LayoutBlocks[i].SourceRectangle = resources.ActiveSpriteSheets[(int)LayoutBlocks[i].SourceSheet].SourceRectangle(LayoutBlocks[i].SourceImage);
+				LayoutBlocks[i].SourceRectangle = resources.ActiveSpriteSheets[LayoutBlocks[i].SourceSheet].SourceRectangle(LayoutBlocks[i].SourceImage);
 				LayoutBlocks[i].CalculateBounds();
 
 				if (LayoutBlocks[i].AnimationBatch != null) {
@@ -121,7 +121,7 @@ namespace PrireBex.Game.Level.Layout {
 					}
 
 					sb.Draw(
-						resources.ActiveSpriteSheets[(int)block.SourceSheet].Texture,
+						resources.ActiveSpriteSheets[block.SourceSheet].Texture,
 						position,
 						block.SourceRectangle,
 						Color.White,
@@ -146,7 +146,7 @@ namespace PrireBex.Game.Level.Layout {
 						if (clip.Intersect(block.WorldBounds)) {
 							// Draw all the background stuff
 							sb.Draw(
-								resources.ActiveSpriteSheets[(int)block.SourceSheet].Texture,
+								resources.ActiveSpriteSheets[block.SourceSheet].Texture,
 								block.Position,
 								block.SourceRectangle,
 								Color.White,
@@ -170,7 +170,7 @@ namespace PrireBex.Game.Level.Layout {
 						if (clip.Intersect(block.WorldBounds)) {
 							// Draw all the level stuff
 							sb.Draw(
-								resources.ActiveSpriteSheets[(int)block.SourceSheet].Texture,
+								resources.ActiveSpriteSheets[block.SourceSheet].Texture,
 								block.Position,
 								block.SourceRectangle,
 								Color.White,
@@ -197,7 +197,7 @@ namespace PrireBex.Game.Level.Layout {
 
 					if (clip.Intersect(block.WorldBounds)) {
 						sb.Draw(
-							resources.ActiveSpriteSheets[(int)block.SourceSheet].Texture,
+							resources.ActiveSpriteSheets[block.SourceSheet].Texture,
 							block.Position,
 							block.SourceRectangle,
 							Color.White,

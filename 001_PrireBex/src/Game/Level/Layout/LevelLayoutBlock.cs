@@ -152,8 +152,8 @@ namespace PrireBex.Game.Level.Layout
                         bounds = new RectangleF(
                             ((Vector2)ainst.StartValue).X - (Origin.X * Scale.X),
                             ((Vector2)ainst.StartValue).Y - (Origin.Y * Scale.Y),
-                            (float)SourceRectangle.Width * Scale.X,
-                            (float)SourceRectangle.Height * Scale.Y
+                            SourceRectangle.Width * Scale.X,
+                            SourceRectangle.Height * Scale.Y
                             );
                     }
                     else
@@ -161,15 +161,15 @@ namespace PrireBex.Game.Level.Layout
                         bounds.CombineWith(new RectangleF(
                             ((Vector2)ainst.StartValue).X - (Origin.X * Scale.X),
                             ((Vector2)ainst.StartValue).Y - (Origin.Y * Scale.Y),
-                            (float)SourceRectangle.Width * Scale.X,
-                            (float)SourceRectangle.Height * Scale.Y
+                            SourceRectangle.Width * Scale.X,
+                            SourceRectangle.Height * Scale.Y
                             ));
                     }
                     bounds.CombineWith(new RectangleF(
                             ((Vector2)ainst.EndValue).X - (Origin.X * Scale.X),
                             ((Vector2)ainst.EndValue).Y - (Origin.Y * Scale.Y),
-                            (float)SourceRectangle.Width * Scale.X,
-                            (float)SourceRectangle.Height * Scale.Y
+                            SourceRectangle.Width * Scale.X,
+                            SourceRectangle.Height * Scale.Y
                             ));
                 }
             }
