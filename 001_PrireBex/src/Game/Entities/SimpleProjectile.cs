@@ -126,7 +126,7 @@ namespace PrireBex.Game.Entities
             writer.Write(ModuleBindPending);
             if (ModuleBindPending)
             {
-                writer.Write((ushort)PendingModuleEntityID);
+                writer.Write(PendingModuleEntityID);
                 // Clearing both values after writing means the bind is sent in one packet only,
                 // and RequiresNetworkSync can drop back to false.
                 PendingModuleEntityID = 0;
@@ -168,7 +168,7 @@ namespace PrireBex.Game.Entities
             // and damage module unchanged.
             if (reader.ReadBoolean())
             {
-                Entity sourceEntity = (Entity)ParentModule.EntityManager.GetNetworkEntity(reader.ReadUInt16()); 
+                Entity sourceEntity = ParentModule.EntityManager.GetNetworkEntity(reader.ReadUInt16()); 
                 if (sourceEntity != null)
                 {
                     SourceEntity = sourceEntity;
@@ -188,7 +188,7 @@ namespace PrireBex.Game.Entities
                 {
                     // The looked-up entity may be null. ExplodeOnEntityContact then skips direct
                     // damage but still plays the effect and removes the projectile.
-                    ExplodeOnEntityContact(Compression.UnPackVector2(reader.ReadUInt32()), (Entity)ParentModule.EntityManager.GetNetworkEntity(reader.ReadUInt16()));
+                    ExplodeOnEntityContact(Compression.UnPackVector2(reader.ReadUInt32()), ParentModule.EntityManager.GetNetworkEntity(reader.ReadUInt16()));
                 }
             }
             // Snaps the drawn position to the simulation position just read, then re-aims the
@@ -250,11 +250,11 @@ namespace PrireBex.Game.Entities
         /// checks if the projectile has exceeded the vertical midpoint of its trajectory or jump shot and has begun 
         /// falling
         /// </summary>
-        bool hr;
+        bool m_has_reached_apex;
         /// <summary>
         /// Set once by OnReachApex and cleared again when the projectile is reconditioned for reuse.
         /// </summary>
-        public bool HasReachedApex { get => hr; protected set => hr = value; }
+        public bool HasReachedApex { get => m_has_reached_apex; protected set => m_has_reached_apex = value; }
 
         /// <summary>
         /// launches the projectile in the specified direction from a particular entity.
