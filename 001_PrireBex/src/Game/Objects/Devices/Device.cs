@@ -238,8 +238,7 @@ namespace PrireBex.Game.Objects.Devices
 				// of either kind gives at most 1. For example, SelectCooldown 0.5, UseCooldown 2
 				// and CurrentCooldown 1 give 0.5.
 				var m = Math.Max(SelectCooldown, UseCooldown);
-				var p = CurrentCooldown / m;
-				return p;
+				return CurrentCooldown / m;
 			}
 		}
 		/// <summary>
