@@ -63,20 +63,20 @@ namespace PrireBex.Game.Entities.Objects
         {
             // Takes the entity on the body that is not this door; a body without an entity is
             // ignored.
-            Entity collisionBody = g1.Body == this.CollisionBody ? g2.Body.SourceEntity : g1.Body.SourceEntity;
-            if (collisionBody == null) return true;
+            Entity collidingEntity = g1.Body == this.CollisionBody ? g2.Body.SourceEntity : g1.Body.SourceEntity;
+            if (collidingEntity == null) return true;
 
             // With both TeamSpecific and TypeSpecific set, the entity must pass both checks.
             if ((CurrentDoorSettings & DoorFlags.TeamSpecific) == DoorFlags.TeamSpecific)
             {
-                if (this.AllowedTeam != collisionBody.ControllingPlayer.Team) return true;
+                if (this.AllowedTeam != collidingEntity.ControllingPlayer.Team) return true;
             }
 
             if ((CurrentDoorSettings & DoorFlags.TypeSpecific) == DoorFlags.TypeSpecific)
             {
                 // This is an exact type match, so a subclass of AllowedType does not open the
                 // door.
-                if (collisionBody.GetType() != this.AllowedType) return true;
+                if (collidingEntity.GetType() != this.AllowedType) return true;
             }
 
             OpenDoor();
