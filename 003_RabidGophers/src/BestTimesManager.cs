@@ -209,7 +209,7 @@ namespace RabidGophers
 
             for (int z = 0; z < BestTimes.Count; z++)
             {
-                int initialPospos = writer.Position;
+                int countPosition = writer.Position;
                 int newAmount = 0;
 
                 writer.Write(newAmount);
@@ -225,7 +225,7 @@ namespace RabidGophers
                     }
                 }
 
-                writer.Position = initialPospos;
+                writer.Position = countPosition;
                 writer.Write(newAmount);
                 writer.Position = writer.Length;
             }

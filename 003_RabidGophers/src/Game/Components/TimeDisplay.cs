@@ -122,8 +122,8 @@ namespace RabidGophers.Game.Components
             m_fade_alpha = 0f;
 
             TimeSpan t = TimeSpan.FromSeconds(time);
-            Int32 milliseconds = t.Milliseconds / 10;
-            TimeString = String.Format("{0:00}:{1:00}:{2:00}", t.Minutes, t.Seconds, milliseconds);
+            Int32 centiseconds = t.Milliseconds / 10;
+            TimeString = String.Format("{0:00}:{1:00}:{2:00}", t.Minutes, t.Seconds, centiseconds);
             TimeOrigin = Font_32.MeasureString(TimeString) * 0.5f;
 
             IsActive = true;

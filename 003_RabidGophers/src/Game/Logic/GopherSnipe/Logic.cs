@@ -521,9 +521,9 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 						}
 
 						// Gradually reduce the spawn/pop delays
-						var accelerater = this.SpawnDelay * elapsed * C_DELAY_ACCELERATION;
-						this.PopDelay = Math.Max((this.PopDelay + accelerater), C_MIN_POP_DELAY);
-						this.SpawnDelay = Math.Max((this.SpawnDelay + accelerater), C_MIN_SPAWN_DELAY);
+						var acceleration = this.SpawnDelay * elapsed * C_DELAY_ACCELERATION;
+						this.PopDelay = Math.Max((this.PopDelay + acceleration), C_MIN_POP_DELAY);
+						this.SpawnDelay = Math.Max((this.SpawnDelay + acceleration), C_MIN_SPAWN_DELAY);
 
 						// Time how fast we're spawning new gophers
 						this.SpawnTimer -= elapsed;

@@ -6,8 +6,8 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 {
     class Reticle
     {
-        private Texture2D ReticalTexture;
-        private Vector2 ReticalOrigin;
+        private Texture2D ReticleTexture;
+        private Vector2 ReticleOrigin;
 
         private float Acceleration = C_MED_SENS_ACCELERATION;
         private Vector2 Velocity = Vector2.Zero;
@@ -24,8 +24,8 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 
         public void SetTexture(Texture2D rText)
         {
-            ReticalTexture = rText;
-            ReticalOrigin = new Vector2(rText.Width * 0.5f, rText.Height * 0.5f);
+            ReticleTexture = rText;
+            ReticleOrigin = new Vector2(rText.Width * 0.5f, rText.Height * 0.5f);
         }
 
         public Vector2 Position
@@ -107,7 +107,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 
         public void Draw(SpriteBatch sb)
         {
-            sb.Draw(ReticalTexture, m_position, null, Color.White, 0f, ReticalOrigin, 1, SpriteEffects.None, 1);
+            sb.Draw(ReticleTexture, m_position, null, Color.White, 0f, ReticleOrigin, 1, SpriteEffects.None, 1);
 
         }
     }
