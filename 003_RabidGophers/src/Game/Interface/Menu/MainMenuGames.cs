@@ -25,7 +25,7 @@ namespace RabidGophers.Game.Interface.Menu
       public string TimeString = string.Empty;
     }
 
-    private BestTimesLine[] Lines = new BestTimesLine[15];
+    private BestTimesLine[] Lines = new BestTimesLine[BestTimesManager.C_MAX_TIMES_PER_LEVEL];
 
     private string BestTimesTitle;
     private Vector2 BestTimesOrigin;

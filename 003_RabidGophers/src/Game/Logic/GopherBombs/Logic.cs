@@ -367,13 +367,13 @@ namespace RabidGophers.Game.Logic.GopherBombs
                                         IsExploding = false;
                                     });
 
-                                    if (CurrentButtonCount == 6)
+                                    if (CurrentButtonCount == C_END_BUTTON_COUNT)
                                         CurrentLeapDelay = MathHelper.Max(C_MIN_LEAP_DELAY, CurrentLeapDelay - C_LEAP_ACCELERATION);
 
                                     CurrentArmDelay = Math.Max(C_MIN_ARM_DELAY, CurrentArmDelay - C_ARM_ACCELERATION);
                                     CurrentSequenceCount++;
                                     if (CurrentSequenceCount % C_SEQ_PER_BUTTON == 0)
-                                        CurrentButtonCount = Math.Min(6, CurrentButtonCount + 1);
+                                        CurrentButtonCount = Math.Min(C_END_BUTTON_COUNT, CurrentButtonCount + 1);
                                 }
 
                                 #endregion
@@ -425,7 +425,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
                                 else
                                 {
                                     gopher.Position = gopher.AnimationCurve.Evaluate(0f);
-                                    gopher.Position.Y += 400f * gopher.Timer;
+                                    gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
                                 }
                             }
                         }
@@ -474,7 +474,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
                                 else
                                 {
                                     gopher.Position = gopher.AnimationCurve.Evaluate(0f);
-                                    gopher.Position.Y += 400f * gopher.Timer;
+                                    gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
                                 }
                             }
 

@@ -444,7 +444,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 										else
 										{
 											gopher.Position = gopher.AnimationCurve.Evaluate(0f);
-											gopher.Position.Y += 400f * gopher.Timer;
+											gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
 										}
 									}
 								}
@@ -497,7 +497,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
                                     else
                                     {
                                         gopher.Position = gopher.AnimationCurve.Evaluate(0f);
-                                        gopher.Position.Y += 400f * gopher.Timer;
+                                        gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
                                     }
 								}
 								// IDLE

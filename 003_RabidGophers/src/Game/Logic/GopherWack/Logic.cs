@@ -321,7 +321,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 									else
 									{
 										gopher.Position = gopher.AnimationCurve.Evaluate(0.0f);
-										gopher.Position.Y += 400 * gopher.Timer;
+										gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
 									}
 								}
 							}
@@ -390,7 +390,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 									else
 									{
 										gopher.Position = gopher.AnimationCurve.Evaluate(0.0f);
-										gopher.Position.Y += 400 * gopher.Timer;
+										gopher.Position.Y += Gopher.C_POP_Y_OFFSET * gopher.Timer;
 									}
 								}
 								else if (!IsJumping)
