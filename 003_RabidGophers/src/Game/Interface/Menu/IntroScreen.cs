@@ -277,9 +277,6 @@ namespace RabidGophers.Game.Interface.Menu
                 // forward input comparisons to inputmanager
                 if (p.Input.ButtonA.IsPressed || p.Input.ButtonStart.IsPressed)
                 {
-                  // get the gamer information
-                  SignedInGamer gamer = Gamer.SignedInGamers[i];
-
                   // go to the main menu
                   GameModule.SetMasterPlayer(p);
                   if (p.LocalGamer == null) (ParentModule as RabidGophersModule).Sensitivity = ControllerSensitivity.Medium;

@@ -272,7 +272,7 @@ namespace RabidGophers.Game.Logic.GopherBombs
 
                             Vector2 pos = Gophers[i].AnimationCurve.Evaluate(0f);
                             pos.Y += 10f;
-                            ParticleEmitter em = ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(@"Particles\gopher_popup", pos);
+                            ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(@"Particles\gopher_popup", pos);
                         }
                     }
                 }

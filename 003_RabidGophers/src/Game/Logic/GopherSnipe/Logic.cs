@@ -240,7 +240,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 
 				// Preload Level(s)
 				BackgroundMission = ParentModule.Content.Load<Mission>(ResourcePool.Game,"Levels\\GopherSnipe");
-				BackgroundMission.Load((GameModule)ParentModule);
+				BackgroundMission.Load(ParentModule);
 
 				this.GardenLayer1Texture = ParentModule.Content.Load<Texture2D>(ResourcePool.Game,"Textures\\Levels\\GopherSnipe\\garden_5");
 				this.GardenLayer2Texture = ParentModule.Content.Load<Texture2D>(ResourcePool.Game,"Textures\\Levels\\GopherSnipe\\garden_4");
@@ -551,7 +551,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 									this.GopherPopupSound.Play();
 
 									// Particle effect
-									var particle = ParentModule.EffectManager.ParticleManager.CreateParticleEmitter("Particles\\gopher_popup",
+									ParentModule.EffectManager.ParticleManager.CreateParticleEmitter("Particles\\gopher_popup",
 																								Position, false);
 
 									break;

@@ -90,7 +90,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 		#endregion
 
 		#region Misc
-		public new bool IsActive { get; protected set; }
+		public bool IsActive { get; protected set; }
 
 		private bool IsJumping = false;
 		private bool IsGunJammed = false;
@@ -412,8 +412,8 @@ namespace RabidGophers.Game.Logic.GopherWack
 
 					//Update difficulty settings
 					float acceleration = (SpawnDelay * elapsed * C_DELAY_ACCELERATION);
-					PopDelay = (float)Math.Max(SpawnDelay + acceleration, C_MIN_POP_DELAY);
-					SpawnDelay = (float)Math.Max(SpawnDelay + acceleration, C_MIN_SPAWN_DELAY);
+					PopDelay = Math.Max(SpawnDelay + acceleration, C_MIN_POP_DELAY);
+					SpawnDelay = Math.Max(SpawnDelay + acceleration, C_MIN_SPAWN_DELAY);
 
 					//Check for new spawns
 					SpawnTimer -= elapsed;
@@ -438,7 +438,7 @@ namespace RabidGophers.Game.Logic.GopherWack
 								pos.Y += 10;
 
 								GopherPopupSound.Play();
-								ParticleEmitter emitter = ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(@"Particles\gopher_popup", pos, false);
+								ParentModule.EffectManager.ParticleManager.CreateParticleEmitter(@"Particles\gopher_popup", pos, false);
 								break;
 							}
 						}

@@ -62,7 +62,7 @@ namespace RabidGophers.Game.Effects.Post.Scope
       ParentModule.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, drawTransform);
       ScopeShader.Begin();
       ScopeShader.CurrentTechnique.Passes[0].Begin();
-      ParentModule.SpriteBatch.Draw((Texture2D)buffer.CurrentScreenTexture, Vector2.Zero, Color.White);
+      ParentModule.SpriteBatch.Draw(buffer.CurrentScreenTexture, Vector2.Zero, Color.White);
       ScopeShader.CurrentTechnique.Passes[0].End();
       ScopeShader.End();
       ParentModule.SpriteBatch.End();
