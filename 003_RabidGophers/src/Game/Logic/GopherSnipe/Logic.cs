@@ -227,7 +227,7 @@ namespace RabidGophers.Game.Logic.GopherSnipe
 				
 		#endregion
 
-		#region IRabidGophersLogic Implementation
+		#region RabidGophersLogic Implementation
 			/// <summary>
 			/// Activates the GopherSnipe minigame.
 			/// </summary>
