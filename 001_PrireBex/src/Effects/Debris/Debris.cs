@@ -85,8 +85,7 @@ namespace PrireBex.Effects.Debris
         /// <summary>
         /// flagged for being removed
         /// </summary>
-        bool hs;
-        public bool IsFlaggedForRemoval { get => hs; set => hs = value; }
+        public bool IsFlaggedForRemoval { get; set; }
 
         /// <summary>
         /// Gets/Sets rotation
@@ -229,9 +228,9 @@ namespace PrireBex.Effects.Debris
         {
             // White tint with alpha from CurrentFade, so the sprite fades from opaque to
             // invisible.
-            Color nmeStateColor = new Color(new Vector4(1, 1, 1, CurrentFade));
+            Color drawColor = new Color(new Vector4(1, 1, 1, CurrentFade));
             Module.SpriteBatch.Draw(DebrisSpriteSheet.Texture, CollisionBody.Position,
-                DebrisSpriteSheet.SourceRectangle(DebrisSpriteIndex), nmeStateColor, CollisionBody.Rotation,
+                DebrisSpriteSheet.SourceRectangle(DebrisSpriteIndex), drawColor, CollisionBody.Rotation,
                 DebrisSpriteOrigin, Scale, SpriteEffects.None, 1.0f);
         }
     }
