@@ -26,16 +26,15 @@ namespace PrireBex.Animation
         int CurrentFrameIndex;
 
         /// <summary>
-        /// Despite its name, this holds seconds per frame, defaulting to 1/24 s. SetFPS stores its
-        /// argument the same way.
+        /// Seconds per frame, 1/24 s by default; SetFPS takes its argument in seconds per frame too.
         /// </summary>
-        float FPS = 1.0f / 24.0f;
-        public void SetFPS(float fps)
+        float SecondsPerFrame = 1.0f / 24.0f;
+        public void SetFPS(float secondsPerFrame)
         {
-            FPS = fps;
+            SecondsPerFrame = secondsPerFrame;
             // Clamps the running countdown so a shorter frame time takes effect at once instead of
             // after the old, longer wait.
-            if (TimeToNextFrame > FPS) TimeToNextFrame = FPS;
+            if (TimeToNextFrame > SecondsPerFrame) TimeToNextFrame = SecondsPerFrame;
         }
 
         public Texture2D Texture
@@ -117,7 +116,7 @@ namespace PrireBex.Animation
             AnimationStartFrame = startFrame;
             AnimationEndFrame = endFrame;
             CurrentFrameIndex = startFrame;
-            TimeToNextFrame = FPS;
+            TimeToNextFrame = SecondsPerFrame;
             // Passing null clears any callback set by an earlier Play.
             this.OnAnimationFinished = animFinishedEvent;
         }
@@ -147,7 +146,7 @@ namespace PrireBex.Animation
                 // Adding instead of resetting keeps leftover time. With a frame time of 0.04 and
                 // 0.05 elapsed, the countdown goes to -0.01 and then 0.03. Only one frame advances
                 // per Update, even when elapsed covers several frames.
-                TimeToNextFrame += FPS;
+                TimeToNextFrame += SecondsPerFrame;
             }
         }
     }
