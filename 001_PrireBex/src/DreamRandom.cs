@@ -54,7 +54,7 @@ namespace PrireBex
         /// <summary>
         /// Returns a random angle in radians between 0 and 2Pi.
         /// </summary>
-        public static float AngleInRadians() { return (float)MathHelper.TwoPi * (float)RandomGenerator.NextDouble(); }
+        public static float AngleInRadians() { return MathHelper.TwoPi * (float)RandomGenerator.NextDouble(); }
 
     }
 }

@@ -70,7 +70,7 @@ namespace PrireBex.Diagnostics
             {
                 if (ParentGame.ActiveModule.NetworkManager.ActiveSession != null)
                 {
-                    SpriteBatch.DrawString(SystemFont, String.Format("GC Memory: {0}MB", Math.Round((double)(GC.GetTotalMemory(false) * 0.000001f), 2)), new Vector2(70, 420), Color.Red);
+                    SpriteBatch.DrawString(SystemFont, String.Format("GC Memory: {0}MB", Math.Round(GC.GetTotalMemory(false) * 0.000001f, 2)), new Vector2(70, 420), Color.Red);
                     SpriteBatch.DrawString(SystemFont, String.Format("Entity Count: {0}", ParentGame.ActiveModule.EntityManager.ActiveEntities.Count), new Vector2(70, 440), Color.Red);
                     SpriteBatch.DrawString(SystemFont, String.Format("Shadow Count: {0}", ParentGame.ActiveModule.ShadowManager.ActiveShadows.Count), new Vector2(70, 460), Color.Red);
                     SpriteBatch.DrawString(SystemFont, String.Format("Particle Count: {0}", ParticleFactory.ActiveParticles), new Vector2(70, 480), Color.Red);

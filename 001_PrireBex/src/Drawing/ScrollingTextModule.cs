@@ -108,7 +108,7 @@ namespace PrireBex.Drawing
 					if(background != null)
 					{
 						// Centres the background on the same point as the text.
-						item.BackgroundOrigin = new Vector2((float)background.Width * 0.5f, (float)background.Height * 0.5f);
+						item.BackgroundOrigin = new Vector2(background.Width * 0.5f, background.Height * 0.5f);
 					}
 				}
 			}

@@ -70,7 +70,7 @@ namespace PrireBex.Effects.Debris
             for (int j = 0; j < debrisNum; ++j)
             {
                 var angle = exp.Angle + DreamRandom.Float(-exp.Range, exp.Range);
-                var velocity = DreamMath.RotationToVector(angle) * (float)i.DebrisEjectionForce;
+                var velocity = DreamMath.RotationToVector(angle) * i.DebrisEjectionForce;
 
                 this.CreateDebris(position, velocity);
             }

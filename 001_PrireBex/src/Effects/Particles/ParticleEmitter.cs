@@ -63,7 +63,7 @@ namespace PrireBex.Effects.Particles
                 else instance.IsActive = false;
             }
 
-            float durationLerp = instance.EmitterDuration / (float)ParentEffect.Life;
+            float durationLerp = instance.EmitterDuration / ParentEffect.Life;
             float globalOpacity = LinearProperty.GetLerpValue(GlobalOpacity.Values, durationLerp);
 
             for (int i = 0; i < ParticleTypes.Count; i++)

@@ -37,14 +37,14 @@ namespace PrireBex.Effects.Particles
             TextureName = textureName;
             ParticleTexture = texture;
             ParticleRectangle = null;
-            ParticleOrigin = new Vector2((float)ParticleTexture.Width * 0.5f, (float)ParticleTexture.Height * 0.5f);
+            ParticleOrigin = new Vector2(ParticleTexture.Width * 0.5f, ParticleTexture.Height * 0.5f);
         }
 
         internal void InitializeDrawing(DynamicSpriteSheet sheet)
         {
             ParticleTexture = sheet.Texture;
             ParticleRectangle = sheet.SourceRectangle(sheet.GetIndex(TextureName));
-            ParticleOrigin = new Vector2((float)ParticleRectangle.Value.Width * 0.5f, (float)ParticleRectangle.Value.Height * 0.5f);
+            ParticleOrigin = new Vector2(ParticleRectangle.Value.Width * 0.5f, ParticleRectangle.Value.Height * 0.5f);
         }
 
         #region Normal Properties

@@ -47,7 +47,7 @@ namespace PrireBex.Effects.Post.Blur
             BlurShader.Begin();
             BlurShader.CurrentTechnique.Passes[0].Begin();
             
-            ParentModule.SpriteBatch.Draw((Texture2D)buffer.CurrentScreenTexture, Vector2.Zero, ParentModule.ParentGame.GraphicsDevice.Viewport.Bounds, Color.White);
+            ParentModule.SpriteBatch.Draw(buffer.CurrentScreenTexture, Vector2.Zero, ParentModule.ParentGame.GraphicsDevice.Viewport.Bounds, Color.White);
             
             BlurShader.CurrentTechnique.Passes[0].End();
             BlurShader.End();
