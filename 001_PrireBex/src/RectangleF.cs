@@ -307,14 +307,14 @@ namespace PrireBex
             // translate the ul corner to the center and then rotate and translate back
             Vector2 ul = new Vector2(X - origin.X, Y - origin.Y);
             
-            // lr corner to center and rotate
-            Vector2 lr = new Vector2(Right - origin.X, ul.Y);
+            // ur corner to center and rotate
+            Vector2 ur = new Vector2(Right - origin.X, ul.Y);
            
-            // Together ul, lr, ll and ur hold the four corners relative to the center: for width w
+            // Together ul, ur, lr and ll hold the four corners relative to the center: for width w
             // and height h they are (−w/2,−h/2), (w/2,−h/2), (w/2,h/2) and (−w/2,h/2).
-            Vector2 ll = new Vector2(lr.X, Bottom - origin.Y);
+            Vector2 lr = new Vector2(ur.X, Bottom - origin.Y);
 
-            Vector2 ur = new Vector2(ul.X, ll.Y);
+            Vector2 ll = new Vector2(ul.X, lr.Y);
 
             double cos = Math.Cos(rads);
             double sin = Math.Sin(rads);
@@ -322,16 +322,16 @@ namespace PrireBex
             // Each corner is rotated about the center with x' = x·cos − y·sin and y' = y·cos +
             // x·sin.
             ul = new Vector2((float)((cos * ul.X) - (sin * ul.Y)), (float)(cos * ul.Y + sin * ul.X));
+            ur = new Vector2((float)((cos * ur.X) - (sin * ur.Y)), (float)(cos * ur.Y + sin * ur.X));
             lr = new Vector2((float)((cos * lr.X) - (sin * lr.Y)), (float)(cos * lr.Y + sin * lr.X));
             ll = new Vector2((float)((cos * ll.X) - (sin * ll.Y)), (float)(cos * ll.Y + sin * ll.X));
-            ur = new Vector2((float)((cos * ur.X) - (sin * ur.Y)), (float)(cos * ur.Y + sin * ur.X));
 
             // find the bounding box
-            float leftMost = Math.Min(ul.X, Math.Min(lr.X, Math.Min(ll.X, ur.X)));
-            float rightMost = Math.Max(ul.X, Math.Max(lr.X, Math.Max(ll.X, ur.X)));
+            float leftMost = Math.Min(ul.X, Math.Min(ur.X, Math.Min(lr.X, ll.X)));
+            float rightMost = Math.Max(ul.X, Math.Max(ur.X, Math.Max(lr.X, ll.X)));
 
-            float topMost = Math.Min(ul.Y, Math.Min(lr.Y, Math.Min(ll.Y, ur.Y)));
-            float bottomMost = Math.Max(ul.Y, Math.Max(lr.Y, Math.Max(ll.Y, ur.Y)));
+            float topMost = Math.Min(ul.Y, Math.Min(ur.Y, Math.Min(lr.Y, ll.Y)));
+            float bottomMost = Math.Max(ul.Y, Math.Max(ur.Y, Math.Max(lr.Y, ll.Y)));
 
             // set the current bounding box
             X = leftMost + origin.X;
