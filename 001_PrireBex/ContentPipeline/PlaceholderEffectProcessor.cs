@@ -1,5 +1,5 @@
 /*
- * Stands in for MonoGame's EffectProcessor, whose shader compiler (mgfxc) needs Wine and a Windows
+ * Replaces MonoGame's EffectProcessor, whose shader compiler (mgfxc) needs Wine and a Windows
  * compiler. It reads the global parameter declarations of a .fx file and writes a MonoGame effect
  * (MGFX) with those parameters, one technique with one pass, and no shaders: the pass's Apply sets
  * nothing, so whatever shader is bound (SpriteBatch's own) draws as if the effect were absent.
